@@ -1,0 +1,79 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.Advertisements;
+
+public class AdUnityVideoRewardHelper : AdsHelper
+{
+    private void OnEnable()
+    {
+        available = Advertisement.IsReady(placementName);
+    }
+
+    public void Show() {
+        Show(null);
+    }
+
+    public void Show(RewardedFinishedEvent onFinished)
+    {
+        if (ConnectionHelper.IsConnected()) {
+            // Availability is rechecked only while it is false; once true it is not rechecked
+            // here.
+            if (!available) available = Advertisement.IsReady(placementName);
+
+            AnalyticsHelper.instance.ShowAd("[UnityAd] " + placementName, "RewardedVideo " + available);
+            if (available)
+            {
+                OnFinished = onFinished;
+                UILogView.Log("[UnityAd] RewardedVideo: Show");
+
+                GameUIManager.Toast.ShowLoading(LocalizationHelper.Key("CheckingVideo"), 3);
+                Advertisement.Show(placementName, new ShowOptions { resultCallback = ResultCallback });
+            }
+            else if (!available)
+            {
+                UILogView.Log("[UnityAd] RewardedVideo: Show But NOT Availability");
+ 
+                // The "video" placement never shows the not-ready or offline notices, so it fails
+                // silently.
+                if (placementName != "video")
+                {
+                    // The notice waits half a second and uses unscaled time, so it still appears
+                    // when the game is paused.
+                    DOVirtual.DelayedCall(0.5f, () =>
+                    {
+                        GameUIManager.Toast.ShowNotice(LocalizationHelper.Key("ShowVideoAdNotReady"));
+                    }, true);
+                }
+            }
+        }
+        else if (placementName != "video")
+        {
+            GameUIManager.Toast.ShowLoading(LocalizationHelper.Key("PleaseConnectToTheInternet"), 5);
+        }
+    }
+
+    private void ResultCallback(ShowResult obj)
+    {
+        // Hides the loading toast opened in Show, whatever the result.
+        if (UIToast.instance) UIToast.instance.Hide(true);
+
+        switch (obj)
+        {
+            case ShowResult.Finished:
+                UILogView.Log("[UnityAd] " + placementName + " Finished - Offer a reward to the player");
+                // The reward runs only if a callback was passed; Show() with no argument finishes
+                // without granting anything.
+                if (OnFinished != null) OnFinished();
+                break;
+            case ShowResult.Skipped:
+                UILogView.Log("[UnityAd] " + placementName + " Skipped - Do NOT reward the player");
+                // Skips normally withhold the reward, but the "video" placement still calls
+                // OnFinished when skipped.
+                if (placementName == "video" && OnFinished != null) OnFinished();
+                break;
+            case ShowResult.Failed:
+                UILogView.LogError("[UnityAd] " + placementName + " Failed to show");
+                break;
+        }
+    }
+}
