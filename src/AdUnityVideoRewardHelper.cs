@@ -15,23 +15,23 @@ public class AdUnityVideoRewardHelper : AdsHelper
 
     public void Show(RewardedFinishedEvent onFinished)
     {
-        if (ConnectionHelper.IsConnected()) {
+        if (ConnectionHelper.IsConnected) {
             // Availability is rechecked only while it is false; once true it is not rechecked
             // here.
             if (!available) available = Advertisement.IsReady(placementName);
 
-            AnalyticsHelper.instance.ShowAd("[UnityAd] " + placementName, "RewardedVideo " + available);
+            AnalyticsHelper.ShowAd("[UnityAd] " + placementName, "RewardedVideo " + available);
             if (available)
             {
                 OnFinished = onFinished;
-                UILogView.Log("[UnityAd] RewardedVideo: Show");
+                UILog.Log("[UnityAd] RewardedVideo: Show");
 
-                GameUIManager.Toast.ShowLoading(LocalizationHelper.Key("CheckingVideo"), 3);
+                UIToast.ShowLoading(LocalizationHelper.Key("CheckingVideo"), 3);
                 Advertisement.Show(placementName, new ShowOptions { resultCallback = ResultCallback });
             }
             else if (!available)
             {
-                UILogView.Log("[UnityAd] RewardedVideo: Show But NOT Availability");
+                UILog.Log("[UnityAd] RewardedVideo: Show But NOT Availability");
  
                 // The "video" placement never shows the not-ready or offline notices, so it fails
                 // silently.
@@ -41,38 +41,38 @@ public class AdUnityVideoRewardHelper : AdsHelper
                     // when the game is paused.
                     DOVirtual.DelayedCall(0.5f, () =>
                     {
-                        GameUIManager.Toast.ShowNotice(LocalizationHelper.Key("ShowVideoAdNotReady"));
+                        UIToast.ShowNotice(LocalizationHelper.Key("ShowVideoAdNotReady"));
                     }, true);
                 }
             }
         }
         else if (placementName != "video")
         {
-            GameUIManager.Toast.ShowLoading(LocalizationHelper.Key("PleaseConnectToTheInternet"), 5);
+            UIToast.ShowLoading(LocalizationHelper.Key("PleaseConnectToTheInternet"), 5);
         }
     }
 
     private void ResultCallback(ShowResult obj)
     {
         // Hides the loading toast opened in Show, whatever the result.
-        if (UIToast.instance) UIToast.instance.Hide(true);
+        if (UIToast.instance) UIToast.Hide(true);
 
         switch (obj)
         {
             case ShowResult.Finished:
-                UILogView.Log("[UnityAd] " + placementName + " Finished - Offer a reward to the player");
+                UILog.Log("[UnityAd] " + placementName + " Finished - Offer a reward to the player");
                 // The reward runs only if a callback was passed; Show() with no argument finishes
                 // without granting anything.
-                if (OnFinished != null) OnFinished();
+                if (OnFinished != null) OnFinished.Invoke();
                 break;
             case ShowResult.Skipped:
-                UILogView.Log("[UnityAd] " + placementName + " Skipped - Do NOT reward the player");
+                UILog.Log("[UnityAd] " + placementName + " Skipped - Do NOT reward the player");
                 // Skips normally withhold the reward, but the "video" placement still calls
                 // OnFinished when skipped.
-                if (placementName == "video" && OnFinished != null) OnFinished();
+                if (placementName == "video" && OnFinished != null) OnFinished.Invoke();
                 break;
             case ShowResult.Failed:
-                UILogView.LogError("[UnityAd] " + placementName + " Failed to show");
+                UILog.LogError("[UnityAd] " + placementName + " Failed to show");
                 break;
         }
     }

@@ -77,5 +77,6 @@ public class LatencyHelper : MonoBehaviour
 
     void StartGame()
     {
+        MapRegenaration.instance.player.StartGame();
     }
 }

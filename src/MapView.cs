@@ -1,4 +1,3 @@
-using BezierSolution;
 using DG.Tweening;
 using System;
 using System.Linq;

@@ -6,8 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using Core;
-using GameScene;
 using Soomla;
 using Object = UnityEngine.Object;
 using Random = System.Random;

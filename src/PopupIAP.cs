@@ -1,5 +1,4 @@
 using UnityEngine;
-using MyExtension;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using System;
@@ -38,6 +37,7 @@ public class PopupIAP : MonoBehaviour {
 
 	void Awake() {
 		instance = this;
+		MusicController.OnBeatHandle += beat => OnBeat();
 		anim = GetComponent<UIAnimation>();
 	}
 

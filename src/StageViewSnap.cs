@@ -438,7 +438,7 @@ public class StageViewSnap : MonoBehaviour
                       LocalizationHelper.Key("YouMustGet") + " " + GameUIManager.GameConfig.starToUnlockNewStage + " " + LocalizationHelper.Key("starsOf") + "\n<size=" + scale + ">“" + prevTrack.name.Trim().ToUpper() + "”</size>\n" + LocalizationHelper.Key("toUnlockIt") + "!\n";
                         }
                         // The second argument tells the popup whether the stage unlocks by video.
-                        GameUIManager.instance.popupMesBox.Unlock(mes, stage.unlockType == 1);
+                        UIMesBox.Unlock(mes, stage.unlockType == 1, GameUIManager.GameConfig.starToUnlockNewStage);
                     }
                 }
             }
@@ -479,7 +479,7 @@ public class StageViewSnap : MonoBehaviour
         {
             // Any other placeholder asks for a review. isRated is set only in the popup's
             // callback, after the rating flow opens.
-            GameUIManager.instance.popupMesBox.Show(LocalizationHelper.Key("LoveIt"), LocalizationHelper.Key("PleaseFeelFreeToRateAndWriteYourReview"), LocalizationHelper.Key("ThankYou"), false, () =>
+            UIMesBox.Show(LocalizationHelper.Key("LoveIt"), LocalizationHelper.Key("PleaseFeelFreeToRateAndWriteYourReview"), LocalizationHelper.Key("ThankYou"), showCloseButton: false, buttonRightAction: () =>
             {
                 GameHelper.instance.Rate();
                 GameUIManager.UserData.isRated = true;

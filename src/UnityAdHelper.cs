@@ -37,11 +37,11 @@ public class UnityAdHelper : MonoBehaviour
     private void ShowAdsReward(string zoneId)
     {
         // Without a connection no request is made and the lock stays untouched.
-        if (ConnectionHelper.IsConnected())
+        if (ConnectionHelper.IsConnected)
             UnityAdManager.instance.ShowVideoAd(ShowAdsRewardCallBack, zoneId);
         else
         {
-            GameUIManager.Toast.ShowLoading(LocalizationHelper.Key("PleaseConnectToTheInternet"), 5);
+            UIToast.ShowLoading(LocalizationHelper.Key("PleaseConnectToTheInternet"), 5);
         }
     }
 
@@ -49,18 +49,18 @@ public class UnityAdHelper : MonoBehaviour
     {
         // Clears the lock so the next request can pass the guard in ShowVideoAd.
         UnityAdManager.isCheckingAd = false;
-        GameUIManager.Toast.Hide(true);
+        UIToast.Hide(true);
         switch (result)
         {
             case ShowResult.Finished:
-                UILogView.Log(this.zoneId + " finished watching the video ad and is being rewarded");
+                UILog.Log(this.zoneId + " finished watching the video ad and is being rewarded");
                 if (OnFinished != null)
                 {
                     OnFinished.Invoke();
                 }
                 break;
             case ShowResult.Skipped:
-                UILogView.Log(this.zoneId + " skipped watching the video ad, no reward");
+                UILog.Log(this.zoneId + " skipped watching the video ad, no reward");
                 // The zoneId parameter is out of scope here, so this compares the serialized
                 // field. Only when that field is "video" does a skipped ad still pay out.
                 if (zoneId == "video")
@@ -72,7 +72,7 @@ public class UnityAdHelper : MonoBehaviour
                 }
                 break;
             case ShowResult.Failed:
-                UILogView.LogError(this.zoneId + " ad failed, no reward");
+                UILog.LogError(this.zoneId + " ad failed, no reward");
                 break;
         }
     }

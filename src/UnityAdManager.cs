@@ -34,7 +34,7 @@ public class UnityAdManager : MonoBehaviour
 
     private void Start()
     {
-        UILogView.Log("[AdManager] Unity Ads isInitialized: " + Advertisement.isInitialized + " isSupported: " + Advertisement.isSupported );
+        UILog.Log("[AdManager] Unity Ads isInitialized: " + Advertisement.isInitialized + " isSupported: " + Advertisement.isSupported );
     }
 
     public void ShowVideoAd(System.Action<ShowResult> adCallBackAction = null, string zone = "video")
@@ -43,7 +43,7 @@ public class UnityAdManager : MonoBehaviour
         {
             // The toast is hidden in the reward callback; for other callbacks it times out after
             // 5.
-            GameUIManager.Toast.ShowLoading(LocalizationHelper.Key("CheckingVideo"), 5);
+            UIToast.ShowLoading(LocalizationHelper.Key("CheckingVideo"), 5);
             // Set before Show so a second tap is ignored. Only the result callback clears it, so a
             // null callback leaves every later request blocked.
             isCheckingAd = true;
@@ -53,7 +53,7 @@ public class UnityAdManager : MonoBehaviour
             StartCoroutine(WaitForAdEditor());
             if (Advertisement.IsReady(zone))
             {
-                UILogView.Log("[UnityAdManager] IsReady: " + zone);
+                UILog.Log("[UnityAdManager] IsReady: " + zone);
                 Advertisement.Show(zone, new ShowOptions
                 {
                     resultCallback = adCallBackAction
@@ -67,7 +67,7 @@ public class UnityAdManager : MonoBehaviour
                 {
                     // Delayed by 1s with unscaled time, so it still fires while timeScale is 0 and
                     // after the callback has hidden the loading toast.
-                    DOVirtual.DelayedCall(1.0f, () => { GameUIManager.Toast.ShowNotice(LocalizationHelper.Key("ShowVideoAdNotReady")); }, true);
+                    DOVirtual.DelayedCall(1.0f, () => { UIToast.ShowNotice(LocalizationHelper.Key("ShowVideoAdNotReady")); }, true);
                 }
             }
         }
@@ -89,21 +89,21 @@ public class UnityAdManager : MonoBehaviour
     void ShowAdsRewardCallBack(ShowResult result)
     {
         isCheckingAd = false;
-        GameUIManager.Toast.Hide(true);
+        UIToast.Hide(true);
         switch (result)
         {
             case ShowResult.Finished:
-                UILogView.Log(zoneId + " finished watching the video ad and is being rewarded");
+                UILog.Log(zoneId + " finished watching the video ad and is being rewarded");
                 if (OnFinished != null)
                 {
                     OnFinished.Invoke();
                 }
                 break;
             case ShowResult.Skipped:
-                UILogView.Log(zoneId + " skipped watching the video ad, no reward");
+                UILog.Log(zoneId + " skipped watching the video ad, no reward");
                 break;
             case ShowResult.Failed:
-                UILogView.LogError(zoneId + " ad failed, no reward");
+                UILog.LogError(zoneId + " ad failed, no reward");
                 break;
         }
     }

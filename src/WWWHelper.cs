@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 using System.IO;
 
@@ -205,10 +204,10 @@ public class WWWHelper : MonoBehaviour
                         {
                             AnalyticsHelper.LoadContentError(io.Message);
                             
-                            // Uses GameUIManager.instance without a null check; if the popup
+                            // Uses UIMesBox's instance without a null check; if the popup
                             // throws, the exception leaves the coroutine and result is never
                             // called.
-                            GameUIManager.instance.popupMesBox.Show("Oops...!", string.Format("Sorry, we couldn't save content because the operating system had this error when using the disk: {0}", io.Message), string.Empty, true, null, null);
+                            UIMesBox.Show("Oops...!", string.Format("Sorry, we couldn't save content because the operating system had this error when using the disk: {0}", io.Message), string.Empty, showCloseButton: true);
                             result(408, null);
                             yield break;
                         }

@@ -14,6 +14,7 @@ namespace MidiCS
         public List<IMidiMessage> Messages { get; private set; }
 
         public float Bpm { get; set; }
+        public int TicksPerQuarter { get; set; }
 
         public MidiTrack(List<IMidiMessage> messages, long totalTicks, string name)
         {

@@ -135,6 +135,17 @@ namespace UnityEngine
             return request;
         }
 
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            var list = new List<T>();
+            foreach (GameObject go in Engine.objects.ToList())
+            {
+                if (go is T g) list.Add(g);
+                foreach (Component c in go.components) if (c is T t) list.Add(t);
+            }
+            return list.ToArray();
+        }
+
         public static void UnloadAsset(Object asset)
         {
             foreach (var key in cache.Where(p => ReferenceEquals(p.Value, asset)).Select(p => p.Key).ToList()) cache.Remove(key);

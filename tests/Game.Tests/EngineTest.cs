@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -13,11 +14,15 @@ public abstract class EngineTest : IDisposable
     protected EngineTest()
     {
         Engine.Reset();
+        Resources.root = ProjectPath("Resources");
         Directory.CreateDirectory(dataPath);
         Application.persistentDataPath = dataPath;
         PlayerPrefs.Reload();
         UILog.isDebugMode = false;
     }
+
+    protected static string ProjectPath(string name, [CallerFilePath] string here = "") =>
+        Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", name));
 
     protected static T Make<T>(string name, Transform parent = null) where T : Component
     {

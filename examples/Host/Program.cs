@@ -1,0 +1,105 @@
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Does Unity's part for the game: registers the scenes, runs the frames in real time and reads
+/// commands on standard input in place of the touch screen.
+/// Usage: Host [--content-url URL] [--data FOLDER]
+/// </summary>
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        for (int i = 0; i + 1 < args.Length; i += 2)
+        {
+            if (args[i] == "--content-url") Scenes.contentUrl = args[i + 1];
+            else if (args[i] == "--data") Application.persistentDataPath = args[i + 1];
+        }
+        Scenes.Register();
+        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+
+        var commands = new BlockingCollection<string>();
+        new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null) commands.Add(line);
+            commands.Add("quit");
+        }) { IsBackground = true }.Start();
+
+        while (true)
+        {
+            Engine.Frame();
+            Thread.Sleep(15);
+            if (!commands.TryTake(out string command)) continue;
+            string[] words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) continue;
+            try
+            {
+                switch (words[0])
+                {
+                    case "quit":
+                        Engine.Pause(true);
+                        return 0;
+                    case "tap":
+                        Input.Touch(new Vector3(Screen.width / 2f, Screen.height / 2f));
+                        break;
+                    case "wait":
+                        DateTime until = DateTime.Now.AddSeconds(double.Parse(words[1], CultureInfo.InvariantCulture));
+                        while (DateTime.Now < until)
+                        {
+                            Engine.Frame();
+                            Thread.Sleep(15);
+                        }
+                        break;
+                    case "show":
+                        foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
+                            Console.WriteLine("> " + PathOf(text.transform) + ": " + text.text);
+                        break;
+                    case "call":
+                        Call(words[1], words[2], words.Skip(3).ToArray());
+                        break;
+                    default:
+                        Console.WriteLine("commands: tap | call <object> <Component>.<Method> [args] | wait <seconds> | show | quit");
+                        break;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("command failed: " + (e.InnerException ?? e).Message);
+            }
+        }
+    }
+
+    static string PathOf(Transform t) => t.parent == null ? t.gameObject.name : PathOf(t.parent) + "/" + t.gameObject.name;
+
+    /// <summary>What a scene's button, toggle or slider event calls: a method of a component of the named object.</summary>
+    static void Call(string objectName, string target, string[] args)
+    {
+        GameObject go = Scenes.Find(objectName) ?? throw new ArgumentException("no object " + objectName);
+        string[] parts = target.Split('.');
+        Component component = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[0])
+            ?? throw new ArgumentException("no " + parts[0] + " on " + objectName);
+        MethodInfo method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+            .FirstOrDefault(m => m.Name == parts[1] && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
+            ?? throw new ArgumentException("no " + target + " taking " + args.Length + " arguments");
+        ParameterInfo[] parameters = method.GetParameters();
+        object[] values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+        object result = method.Invoke(method.IsStatic ? null : component, values);
+        if (result is IEnumerator routine && component is MonoBehaviour mb) mb.StartCoroutine(routine);
+        else if (method.ReturnType != typeof(void)) Console.WriteLine("> " + result);
+    }
+
+    static object Convert(string value, Type type)
+    {
+        if (type.IsEnum) return Enum.Parse(type, value);
+        if (type == typeof(string)) return value;
+        return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+    }
+}

@@ -1,0 +1,7 @@
+namespace MidiCS
+{
+    public interface IMidiMessage
+    {
+        long AbsoluteTime { get; }
+    }
+}

@@ -1,0 +1,5 @@
+public class NoteData
+{
+    public float atTime;
+    public NoteDataType type;
+}

@@ -1,0 +1,5 @@
+public enum NoteDataType
+{
+    SINGLE_NOTE,
+    MULTI_NOTE
+}
