@@ -24,7 +24,6 @@ public class PlayerController : MonoBehaviour
     {
         turns = states.Where(x => x.mapType != MapType.NORMAL).ToList();
         next = 0;
-        time = 0;
         speed = GameUIManager.curTrack.speed * 60f;
         from = Vector3.zero;
         fromTime = 0;

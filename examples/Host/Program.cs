@@ -38,7 +38,8 @@ public static class Program
             Engine.Frame();
             Thread.Sleep(15);
             if (!commands.TryTake(out string command)) continue;
-            string[] words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string[] words = System.Text.RegularExpressions.Regex.Matches(command, "\"([^\"]*)\"|(\\S+)")
+                .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
             if (words.Length == 0) continue;
             try
             {
@@ -79,13 +80,20 @@ public static class Program
 
     static string PathOf(Transform t) => t.parent == null ? t.gameObject.name : PathOf(t.parent) + "/" + t.gameObject.name;
 
-    /// <summary>What a scene's button, toggle or slider event calls: a method of a component of the named object.</summary>
+    /// <summary>What a scene's button, toggle or slider event calls: a method of a component of the named object,
+    /// or a button's own event (call RightButton Button.onClick).</summary>
     static void Call(string objectName, string target, string[] args)
     {
         GameObject go = Scenes.Find(objectName) ?? throw new ArgumentException("no object " + objectName);
         string[] parts = target.Split('.');
         Component component = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[0])
             ?? throw new ArgumentException("no " + parts[0] + " on " + objectName);
+        object handler = component.GetType().GetField(parts[1])?.GetValue(component);
+        if (handler is UnityEngine.Events.UnityEvent uiEvent)
+        {
+            uiEvent.Invoke();
+            return;
+        }
         MethodInfo method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(m => m.Name == parts[1] && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
             ?? throw new ArgumentException("no " + target + " taking " + args.Length + " arguments");

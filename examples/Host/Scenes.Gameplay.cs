@@ -45,7 +45,7 @@ public static partial class Scenes
 
         var map = Add<MapRegenaration>("MapRegenaration", null);
         map.player = player;
-        int maps = Find("MapList")?.GetComponent<MapListView>().mapViewList.Count ?? 1;
+        int maps = Find("MapList").GetComponent<MapListView>().mapViewList.Count;
         map.mapPrefabs = Enumerable.Range(0, maps).Select(i => new MapPrefab
         {
             name = "Map" + i,

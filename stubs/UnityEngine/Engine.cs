@@ -72,6 +72,7 @@ namespace UnityEngine
         /// <summary>Clears every object, scene and timer (between tests).</summary>
         public static void Reset()
         {
+            foreach (GameObject go in objects.ToList()) if (go && go.transform.parent == null) DestroyNow(go);
             foreach (GameObject go in objects) go.destroyed = true;
             foreach (Component c in components) c.destroyed = true;
             objects.Clear();

@@ -255,7 +255,7 @@ public class AudioTests : EngineTest
 
         Scenes.Find("MusicToggle").GetComponent<Toggle>().isOn = false;
         RunUntil(() => false, 0.2f);
-        Assert.Equal((0, 0f, false), (PlayerPrefs.GetInt("musicToggle"), controller.AudioSourceReal.volume, MusicController.musicIsOn));
+        Assert.Equal((0, 0f, false), (PlayerPrefs.GetInt("musicToggle", 1), controller.AudioSourceReal.volume, MusicController.musicIsOn));
 
         Scenes.Find("LatencySlider").GetComponent<Slider>().value = 0.2f;
         Assert.Equal((0.2f, 0.2f), (MusicController.latency, PlayerPrefs.GetFloat("latency")));

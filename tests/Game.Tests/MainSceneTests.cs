@@ -1,8 +1,7 @@
 using System;
-using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
+using NAudio.Wave;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -12,43 +11,22 @@ using Xunit;
 
 public class MainSceneTests : EngineTest
 {
-    readonly HttpListener server = new HttpListener();
-    readonly Dictionary<string, string> files = new Dictionary<string, string>();
-    readonly string url;
+    readonly TestServer server = new TestServer();
 
     public MainSceneTests()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-        probe.Stop();
-        server.Prefixes.Add(url);
-        server.Start();
-        new Thread(Serve) { IsBackground = true }.Start();
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Content("Alpha Song", "Bravo Song");
+        var wav = new MemoryStream();
+        using (var writer = new WaveFileWriter(wav, new WaveFormat(8000, 16, 1)))
+            for (int i = 0; i < 8000; i++) writer.WriteSample((float)Math.Sin(i * 0.3) * 0.5f);
+        server.Add("t1.wav", wav.ToArray());
     }
 
-    void Serve()
+    void Content(params string[] names) => server.Add("content.json", Encoding.UTF8.GetBytes(JsonUtility.ToJson(new GameContentData
     {
-        try
-        {
-            while (true)
-            {
-                var context = server.GetContext();
-                files.TryGetValue(context.Request.Url.AbsolutePath.TrimStart('/'), out string body);
-                context.Response.StatusCode = body == null ? 404 : 200;
-                context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(body ?? ""));
-                context.Response.Close();
-            }
-        }
-        catch (Exception) { }
-    }
-
-    void Content(params string[] names) => files["content.json"] = JsonUtility.ToJson(new GameContentData
-    {
-        tracks = names.Select((n, i) => new Track { id = "t" + i, index = i + 1, name = n, artist = "Band", urlAudio = url + "t" + i + ".wav" }).ToList()
-    });
+        tracks = names.Select((n, i) => new Track { id = "t" + i, index = i + 1, name = n, artist = "Band", urlAudio = server.url + "t" + i + ".wav" }).ToList()
+    })));
 
     static bool Until(Func<bool> condition) => RunUntil(() => { Thread.Sleep(5); return condition(); }, 10f);
 
@@ -60,7 +38,7 @@ public class MainSceneTests : EngineTest
 
     void StartScene()
     {
-        Scenes.contentUrl = url + "content.json";
+        Scenes.contentUrl = server.url + "content.json";
         Scenes.Register();
         SceneManager.LoadScene(1);
         Assert.True(Until(() => Card(0) != null && !StageListView.instance.uiListView.isChanging));
@@ -68,7 +46,7 @@ public class MainSceneTests : EngineTest
 
     public override void Dispose()
     {
-        server.Close();
+        server.Dispose();
         base.Dispose();
     }
 
@@ -82,7 +60,7 @@ public class MainSceneTests : EngineTest
         GameUIManager.UserData.currentLife = 3;
         Engine.Pause(true);
 
-        server.Stop();
+        server.Dispose();
         Engine.Reset();
         PlayerPrefs.Reload();
         StartScene();
@@ -102,8 +80,10 @@ public class MainSceneTests : EngineTest
         Assert.Equal("Get more", TextOf("Stage2/StageInfo/TitleLeft").text);
         Assert.Equal("Rate us", TextOf("Stage3/StageInfo/TitleRight").text);
 
+        Assert.False(MusicController.IsRealPlaying);
         Card(1).Click();
         Assert.True(Until(() => StageListView.instance.uiListView.currentIndex == 1 && GameUIManager.curTrack.id == "t1"));
+        Assert.True(Until(() => MusicController.IsRealPlaying));
         Card(1).Click();
         Assert.Contains("ALPHA SONG", TextOf("UIMesBox/Messages").text);
 
