@@ -106,8 +106,26 @@ public static class Program
 
     static object Convert(string value, Type type)
     {
+        if (typeof(Delegate).IsAssignableFrom(type)) return Callback(type);
+        if (type == typeof(AudioClip)) return AudioClip.FromWav(System.IO.Path.GetFileNameWithoutExtension(value), System.IO.File.ReadAllBytes(value));
         if (type.IsEnum) return Enum.Parse(type, value);
         if (type == typeof(string)) return value;
         return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
     }
+
+    /// <summary>A callback argument (written as -) that prints what it is given.</summary>
+    static Delegate Callback(Type type)
+    {
+        var ps = type.GetMethod("Invoke").GetParameters().Select(p => System.Linq.Expressions.Expression.Parameter(p.ParameterType)).ToArray();
+        var args = System.Linq.Expressions.Expression.NewArrayInit(typeof(object), ps.Select(p => System.Linq.Expressions.Expression.Convert(p, typeof(object))));
+        var print = System.Linq.Expressions.Expression.Call(typeof(Program).GetMethod(nameof(Print), BindingFlags.Static | BindingFlags.NonPublic), args);
+        return System.Linq.Expressions.Expression.Lambda(type, print, ps).Compile();
+    }
+
+    static void Print(object[] args) => Console.WriteLine("> callback: " + string.Join(" ", args.Select(Describe)));
+
+    static string Describe(object a) =>
+        a is string || a == null || a.GetType().IsPrimitive ? "" + a
+        : a is IEnumerable e ? "[" + string.Join(", ", e.Cast<object>().Select(Describe)) + "]"
+        : "{" + string.Join(" ", a.GetType().GetFields().Select(f => f.Name + "=" + f.GetValue(a))) + "}";
 }

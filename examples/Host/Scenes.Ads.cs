@@ -28,7 +28,7 @@ public static partial class Scenes
         games.authenticatedToggle = Add<Toggle>("SignInToggle", games.transform);
 
         var promotion = Add<InHouseCrossPromotion>("InHouseCrossPromotion", sdks);
-        promotion.adsLinks = new List<string> { "market://search?q=pub:Evvezo" };
+        promotion.adsLinks = new List<string> { "market://details?id=com.example.promoted" };
         var sample = Add<Text>("CrossPromotionSample", canvas).gameObject.AddComponent<Test>();
         sample.textA = sample.GetComponent<Text>();
     }

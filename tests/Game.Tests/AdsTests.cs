@@ -277,7 +277,7 @@ public class AdsTests : EngineTest
         {
             Console.SetOut(console);
         }
-        string link = "market://search?q=pub:Evvezo";
+        string link = "market://details?id=com.example.promoted";
         Assert.Equal(new[] { "Show", "Click", "Close" }, log.ToString().Split('\n').Where(l => l.Contains("Sample->")).Select(l => l.Split("->On")[1].Split("AdsCallback:" + link)[0]));
         Assert.Contains("OpenURL " + link, log.ToString());
         Assert.NotEqual("0", sample.textA.text);
