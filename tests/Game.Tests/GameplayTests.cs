@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using NAudio.Midi;
@@ -16,20 +14,12 @@ public class GameplayTests : EngineTest
 {
     const float Dt = 0.02f;
     static readonly float[] notes = { 1f, 1.5f, 2f, 2.5f, 3f, 3.5f, 4f, 4.5f };
-    readonly HttpListener server = new HttpListener();
-    readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
-    readonly string url;
+    readonly TestServer server = new TestServer();
     float played;
 
     public GameplayTests()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-        probe.Stop();
-        server.Prefixes.Add(url);
-        server.Start();
-        new Thread(Serve) { IsBackground = true }.Start();
+        string url = server.url;
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         var midi = new MidiEventCollection(0, 480);
@@ -43,37 +33,21 @@ public class GameplayTests : EngineTest
         midi.PrepareForExport();
         string path = Path.Combine(dataPath, "made.mid");
         NAudio.Midi.MidiFile.Export(path, midi);
-        files["song.mid"] = File.ReadAllBytes(path);
+        server.Add("song.mid", File.ReadAllBytes(path));
         using (var wav = new WaveFileWriter(path = Path.Combine(dataPath, "made.wav"), new WaveFormat(8000, 16, 1)))
         {
             wav.Write(new byte[16000 * 8], 0, 16000 * 8);
         }
-        files["song.wav"] = File.ReadAllBytes(path);
-        files["content.json"] = Encoding.UTF8.GetBytes(JsonUtility.ToJson(new GameContentData
+        server.Add("song.wav", File.ReadAllBytes(path));
+        server.Add("content.json", Encoding.UTF8.GetBytes(JsonUtility.ToJson(new GameContentData
         {
             tracks = new[] { "One", "Two" }.Select((n, i) => new Track { id = "s" + i, index = i + 1, name = n, urlMidi = url + "song.mid", urlAudio = url + "song.wav" }).ToList()
-        }));
-    }
-
-    void Serve()
-    {
-        try
-        {
-            while (true)
-            {
-                var context = server.GetContext();
-                files.TryGetValue(context.Request.Url.AbsolutePath.TrimStart('/'), out byte[] body);
-                context.Response.StatusCode = body == null ? 404 : 200;
-                context.Response.OutputStream.Write(body ?? new byte[0]);
-                context.Response.Close();
-            }
-        }
-        catch (Exception) { }
+        })));
     }
 
     public override void Dispose()
     {
-        server.Close();
+        server.Dispose();
         TouchPanelEventScript.isPause = false;
         base.Dispose();
     }
@@ -84,7 +58,7 @@ public class GameplayTests : EngineTest
 
     void StartScene()
     {
-        Scenes.contentUrl = url + "content.json";
+        Scenes.contentUrl = server.url + "content.json";
         Scenes.Register();
         SceneManager.LoadScene(1);
         Assert.True(Until(() => Scenes.Find("Stage1") != null && !StageListView.instance.uiListView.isChanging));
