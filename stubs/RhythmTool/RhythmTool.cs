@@ -268,7 +268,7 @@ public class RhythmTool : MonoBehaviour
         for (int lag = minLag - 1; lag <= maxLag + 1 && lag < count; lag++)
         {
             double sum = 0;
-            for (int i = 0; i + lag < count; i++) sum += odf[i] * odf[i + lag];
+            for (int i = 0; i + lag + 1 < count; i++) sum += odf[i] * Math.Max(odf[i + lag], Math.Max(odf[i + lag - 1], odf[i + lag + 1]));
             ac[lag] = sum / (count - lag);
         }
         int best = -1;

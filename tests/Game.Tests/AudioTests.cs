@@ -207,7 +207,7 @@ public class AudioTests : EngineTest
     [Fact]
     public void AudioClipToMidiFileWritesNotesOnTheBeats()
     {
-        var clip = AudioClip.FromWav("beats", Wav(4f, t => Clicks(t, 0.25, 0.5), 40960));
+        var clip = AudioClip.FromWav("beats", Wav(4f, t => Clicks(t, 0.25, 0.5)));
         string path = Path.Combine(dataPath, "beats.mid");
         bool? written = null;
         MidiHelper.AudioClipToMidiFile(ok => written = ok, clip, path);
