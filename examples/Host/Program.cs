@@ -81,11 +81,12 @@ public static class Program
     static string PathOf(Transform t) => t.parent == null ? t.gameObject.name : PathOf(t.parent) + "/" + t.gameObject.name;
 
     /// <summary>What a scene's button, toggle or slider event calls: a method of a component of the named object,
-    /// or a button's own event (call RightButton Button.onClick).</summary>
+    /// or a button's own event (call RightButton Button.onClick). A generic method names its type (Save<UserData>);
+    /// an object argument is a static member (GameUIManager.UserData).</summary>
     static void Call(string objectName, string target, string[] args)
     {
         GameObject go = Scenes.Find(objectName) ?? throw new ArgumentException("no object " + objectName);
-        string[] parts = target.Split('.');
+        string[] parts = target.Split('.', '<', '>');
         Component component = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[0])
             ?? throw new ArgumentException("no " + parts[0] + " on " + objectName);
         object handler = component.GetType().GetField(parts[1])?.GetValue(component);
@@ -97,6 +98,7 @@ public static class Program
         MethodInfo method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(m => m.Name == parts[1] && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
             ?? throw new ArgumentException("no " + target + " taking " + args.Length + " arguments");
+        if (method.IsGenericMethodDefinition) method = method.MakeGenericMethod(GameType(parts[2]));
         ParameterInfo[] parameters = method.GetParameters();
         object[] values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
         object result = method.Invoke(method.IsStatic ? null : component, values);
@@ -110,8 +112,15 @@ public static class Program
         if (type == typeof(AudioClip)) return AudioClip.FromWav(System.IO.Path.GetFileNameWithoutExtension(value), System.IO.File.ReadAllBytes(value));
         if (type.IsEnum) return Enum.Parse(type, value);
         if (type == typeof(string)) return value;
+        if (type == typeof(object))
+        {
+            string[] member = value.Split('.');
+            return GameType(member[0]).GetField(member[1])?.GetValue(null) ?? GameType(member[0]).GetProperty(member[1]).GetValue(null);
+        }
         return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
     }
+
+    static Type GameType(string name) => typeof(GameUIManager).Assembly.GetType(name) ?? throw new ArgumentException("no type " + name);
 
     /// <summary>A callback argument (written as -) that prints what it is given.</summary>
     static Delegate Callback(Type type)
