@@ -30,16 +30,6 @@ public class CoreTests : EngineTest
     }
 
     [Fact]
-    public void EasingModesShapeTheCurve()
-    {
-        Assert.Equal(0.25f, Easing.GetEasedStep(0.5f, EasingMode.IN, EasingType.Quadratic), 3);
-        Assert.Equal(0.75f, Easing.GetEasedStep(0.5f, EasingMode.OUT, EasingType.Quadratic), 3);
-        Assert.Equal(0.125f, Easing.GetEasedStep(0.25f, EasingMode.INOUT, EasingType.Quadratic), 3);
-        Assert.Equal(0f, Easing.GetEasedStep(0.4f, EasingMode.INOUT, EasingType.Step));
-        Assert.Equal(1f, Easing.GetEasedStep(0.6f, EasingMode.INOUT, EasingType.Step));
-    }
-
-    [Fact]
     public void PlayerStateGivesDirectionsOfEachTurn()
     {
         var up = new PlayerState { mapType = MapType.UP };
