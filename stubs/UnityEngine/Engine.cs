@@ -192,7 +192,7 @@ namespace UnityEngine
             foreach (GameObject go in objects.Skip(first).ToList())
                 if (go && go.activeInHierarchy)
                     foreach (Component c in go.components.ToList())
-                        if (!(c is Transform) && components.Contains(c)) Wake(c);
+                        if (!(c is Transform)) Wake(c);
             CurrentSceneHandle = sceneHandle;
         }
 
@@ -272,18 +272,11 @@ namespace UnityEngine
             go.layer = source.layer;
             map[source] = go;
             Transform st = source.transform;
-            if (st is RectTransform srt) go.AddComponent<RectTransform>();
+            if (st is RectTransform) go.AddComponent<RectTransform>();
             Transform t = go.transform;
             t.localPosition = st.localPosition;
             t.localRotation = st.localRotation;
             t.localScale = st.localScale;
-            if (st is RectTransform a && t is RectTransform b)
-            {
-                b.sizeDelta = a.sizeDelta;
-                b.anchorMin = a.anchorMin;
-                b.anchorMax = a.anchorMax;
-                b.pivot = a.pivot;
-            }
             map[st] = t;
             foreach (Component c in source.components)
             {
@@ -385,29 +378,5 @@ namespace UnityEngine
             co.done = true;
             co.owner.coroutines.Remove(co);
         }
-
-        internal class Invoker : IEnumerator
-        {
-            public MonoBehaviour target;
-            public string method;
-            public float delay, repeat;
-            int state;
-            public object Current { get; private set; }
-            public bool MoveNext()
-            {
-                if (state++ == 0)
-                {
-                    Current = new WaitForSeconds(delay);
-                    return true;
-                }
-                Send(target, method);
-                Current = new WaitForSeconds(repeat);
-                return repeat >= 0;
-            }
-            public void Reset() { }
-        }
-
-        internal static IEnumerator InvokeLater(MonoBehaviour target, string method, float delay, float repeat) =>
-            new Invoker { target = target, method = method, delay = delay, repeat = repeat };
     }
 }

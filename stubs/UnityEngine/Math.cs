@@ -10,14 +10,8 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero => new Vector2(0, 0);
         public static Vector2 one => new Vector2(1, 1);
-        public static Vector2 up => new Vector2(0, 1);
-        public static Vector2 down => new Vector2(0, -1);
-        public static Vector2 left => new Vector2(-1, 0);
-        public static Vector2 right => new Vector2(1, 0);
         public float magnitude => Mathf.Sqrt(x * x + y * y);
         public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
@@ -52,17 +46,8 @@ namespace UnityEngine
         public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static float Magnitude(Vector3 v) => v.magnitude;
-        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDelta)
-        {
-            Vector3 d = target - current;
-            float m = d.magnitude;
-            return m <= maxDelta || m == 0 ? target : current + d / m * maxDelta;
-        }
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
@@ -99,8 +84,6 @@ namespace UnityEngine
 
         public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => Euler(Vector3.Lerp(a.eulerAngles, b.eulerAngles, t));
-
         public Vector3 eulerAngles
         {
             get
@@ -136,20 +119,6 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new Color(1, 1, 1);
-        public static Color black => new Color(0, 0, 0);
-        public static Color red => new Color(1, 0, 0);
-        public static Color green => new Color(0, 1, 0);
-        public static Color blue => new Color(0, 0, 1);
-        public static Color yellow => new Color(1, 0.92f, 0.016f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-        public static Color grey => gray;
-        public static Color clear => new Color(0, 0, 0, 0);
-        public static Color Lerp(Color x, Color y, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-        }
-        public static Color operator *(Color c, float d) => new Color(c.r * d, c.g * d, c.b * d, c.a * d);
         public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
         public static bool operator !=(Color x, Color y) => !(x == y);
         public override bool Equals(object o) => o is Color c && this == c;
@@ -171,13 +140,6 @@ namespace UnityEngine
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public Vector2 size => new Vector2(width, height);
-        public Vector2 center => new Vector2(x + width / 2, y + height / 2);
-        public float xMin => x;
-        public float yMin => y;
-        public float xMax => x + width;
-        public float yMax => y + height;
-        public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
     }
 
     public static class Mathf
@@ -185,15 +147,11 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Infinity = float.PositiveInfinity;
-        public const float Epsilon = float.Epsilon;
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Asin(float f) => (float)Math.Asin(f);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
-        public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-        public static float Log10(float f) => (float)Math.Log10(f);
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int i) => Math.Abs(i);
         public static float Sign(float f) => f >= 0 ? 1f : -1f;
@@ -204,29 +162,19 @@ namespace UnityEngine
         public static float Max(params float[] v) { float m = v[0]; foreach (float x in v) m = Math.Max(m, x); return m; }
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Floor(float f) => (float)Math.Floor(f);
-        public static float Ceil(float f) => (float)Math.Ceiling(f);
-        public static float Round(float f) => (float)Math.Round(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
-        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-        public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
-        public static float MoveTowards(float current, float target, float maxDelta) => Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-        public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
-        public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), 1e-7f);
     }
 
     public static class Random
     {
         static System.Random rng = new System.Random();
-        public static float value => (float)rng.NextDouble();
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
-        public static void InitState(int seed) => rng = new System.Random(seed);
     }
 }

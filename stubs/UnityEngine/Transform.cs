@@ -62,15 +62,6 @@ namespace UnityEngine
         public Transform root => _parent == null ? this : _parent.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent.children.IndexOf(this);
-        public void SetSiblingIndex(int index)
-        {
-            if (_parent == null) return;
-            _parent.children.Remove(this);
-            _parent.children.Insert(Mathf.Clamp(index, 0, _parent.children.Count), this);
-        }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 
         public Transform Find(string path)
@@ -82,12 +73,6 @@ namespace UnityEngine
                 if (t == null) return null;
             }
             return t;
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t._parent) if (t == p) return true;
-            return false;
         }
 
         public Vector3 lossyScale
@@ -135,55 +120,14 @@ namespace UnityEngine
             Vector3 v = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            if (relativeTo == Space.World) position += translation;
-            else position += rotation * translation;
-        }
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = localRotation * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            Vector3 d = worldPosition - position;
-            rotation = Quaternion.Euler(0, 0, Mathf.Atan2(d.y, d.x) * Mathf.Rad2Deg);
-        }
     }
 
     public class RectTransform : Transform
     {
-        public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
-
         public Vector2 anchoredPosition
         {
             get => new Vector2(localPosition.x, localPosition.y);
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-        }
-
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            if (axis == Axis.Horizontal) sizeDelta.x = size;
-            else sizeDelta.y = size;
-        }
-
-        public enum Axis
-        {
-            Horizontal = 0,
-            Vertical = 1
         }
     }
 }
