@@ -39,6 +39,7 @@ public class PopupIAP : MonoBehaviour {
 		instance = this;
 		MusicController.OnBeatHandle += beat => OnBeat();
 		anim = GetComponent<UIAnimation>();
+		FindObjectOfType<UIButtonRestore>().OnRestore = OnPurchased;
 	}
 
 	public void Show(string title = "") {
@@ -199,5 +200,31 @@ public class PopupIAP : MonoBehaviour {
 				AnalyticsHelper.instance.ShowAd_ToGetLifes("Finish");
 			}, "OnGetLifes");
 		}
+	}
+
+	/// <summary>
+	/// Grants a finished purchase or a restored one by product id, saves it and shows the popup
+	/// again so its buttons follow.
+	/// </summary>
+	public void OnPurchased(string productId) {
+		switch (productId) {
+			case "com.evvezo.db.vip":
+			case "com.evvezo.db.vip_discount":
+				GameUIManager.UserData.vip = true;
+				break;
+			case "com.evvezo.db.remove_ads":
+				GameUIManager.UserData.removedAds = true;
+				break;
+			case "com.evvezo.db.infinity_life":
+				GameUIManager.UserData.infinityLifeCountDown = DateTime.Now.AddHours(GameUIManager.GameConfig.lifeInfinityInHour).Ticks;
+				break;
+		}
+		AnalyticsHelper.IAP(productId, "purchased");
+		GameUIManager.SaveUserData();
+		Show();
+	}
+
+	public void OnPurchaseFailed(Product product, PurchaseFailureReason reason) {
+		UILog.LogError("[PopupIAP]: " + product.definition.id + " " + reason);
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
@@ -78,7 +79,24 @@ public class UIMesBox : MonoBehaviour
         instance.OnLeftButtonClick(string.Empty, null, false);
         instance.OnClose(null);
         instance.watchAdsToUnlockButton.gameObject.SetActive(true);
+        instance.watchAdsToUnlockButton.onClick.RemoveAllListeners();
+        instance.watchAdsToUnlockButton.onClick.AddListener(instance.WatchAdsToUnlock);
         anim.Show();
+    }
+    void WatchAdsToUnlock()
+    {
+        if (GameUIManager.AdsRewarded)
+        {
+            AnalyticsHelper.instance.ShowAd_ToUnlock("Click");
+            GameUIManager.AdsRewarded.Show(delegate ()
+            {
+                GameUIManager.curStage.unlockTemp = DateTime.Now.AddMinutes(GameUIManager.GameConfig.unlockStageTemp).Ticks;
+                GameUIManager.SaveUserData();
+                Hide(null);
+                StageListView.instance.FillData();
+                AnalyticsHelper.instance.ShowAd_ToUnlock("Finish");
+            }, "OnUnlockStage");
+        }
     }
     void OnRightButtonClick(string content, TweenCallback action, bool active = true)
     {

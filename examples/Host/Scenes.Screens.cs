@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Modules.General.UI;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -150,6 +151,17 @@ public static partial class Scenes
         popup.discountTimeText = Add<Text>("DiscountTime", popup.buttonVipDisCount.transform);
         popup.particleStars = Add<ParticleSystem>("ParticleStars", popup.transform);
         popup.transformOnBeat = new[] { watchAd.transform, popup.buttonVip.transform };
+        foreach (var (button, productId) in new[] { (popup.buttonVip, "com.evvezo.db.vip"), (popup.buttonVipDisCount, "com.evvezo.db.vip_discount"),
+            (popup.buttonRemoveAds, "com.evvezo.db.remove_ads"), (popup.buttonInfinity, "com.evvezo.db.infinity_life") })
+        {
+            var iap = button.AddComponent<IAPButton>();
+            iap.productId = productId;
+            iap.onPurchaseComplete.AddListener(product => popup.OnPurchased(product.definition.id));
+            iap.onPurchaseFailed.AddListener(popup.OnPurchaseFailed);
+        }
+        var onRhythm = new RhythmHelper.RhythmEvent();
+        onRhythm.AddListener(popup.ScaleOnBeat);
+        Set(Find("RhythmHelper").GetComponent<RhythmHelper>(), "m_RhythmEvent", onRhythm);
         return popup;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Firebase's Firebase.Analytics.FirebaseAnalytics and Parameter: records the events, user properties and current screen it is sent.
+// Stand-in for Firebase's Firebase.Analytics.FirebaseAnalytics and Parameter: records the events, user properties and current screen it is sent, and prints the events.
 using System.Collections.Generic;
 
 namespace Firebase.Analytics
@@ -13,6 +13,7 @@ namespace Firebase.Analytics
         public static void LogEvent(string name, params Parameter[] parameters)
         {
             loggedEvents.Add(new KeyValuePair<string, Parameter[]>(name, parameters));
+            UnityEngine.Debug.Log("[FirebaseAnalytics] " + name + " " + string.Join(", ", System.Array.ConvertAll(parameters, p => p.name + "=" + p.value)));
         }
 
         public static void SetUserProperty(string name, string property)

@@ -1,4 +1,4 @@
-// Stand-in for Unity Analytics' UnityEngine.Analytics.Analytics: records every custom event it is sent in customEvents.
+// Stand-in for Unity Analytics' UnityEngine.Analytics.Analytics: records every custom event it is sent in customEvents and prints it.
 using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
@@ -10,11 +10,13 @@ namespace UnityEngine.Analytics
         public static void CustomEvent(string customEventName)
         {
             customEvents.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName, null));
+            Debug.Log("[Analytics] " + customEventName);
         }
 
         public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             customEvents.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName, eventData));
+            Debug.Log("[Analytics] " + customEventName + " " + string.Join(", ", eventData));
         }
     }
 }

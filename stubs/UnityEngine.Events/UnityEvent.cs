@@ -6,6 +6,7 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
     public class UnityEvent
@@ -32,6 +33,19 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in calls.ToArray()) call(arg0);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1>
+    {
+        List<UnityAction<T0, T1>> calls = new List<UnityAction<T0, T1>>();
+
+        public void AddListener(UnityAction<T0, T1> call) { calls.Add(call); }
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            foreach (UnityAction<T0, T1> call in calls.ToArray()) call(arg0, arg1);
         }
     }
 }

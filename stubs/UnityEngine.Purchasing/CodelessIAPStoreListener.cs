@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP's UnityEngine.Purchasing.CodelessIAPStoreListener: a store of the products in Resources/IAPProductCatalog.json, none of them paid (no receipt).
+// Stand-in for Unity IAP's UnityEngine.Purchasing.CodelessIAPStoreListener: a store of the products in Resources/IAPProductCatalog.json, none of them paid (no receipt), so a purchase is declined.
 using System;
 using System.Collections.Generic;
 
@@ -32,6 +32,19 @@ namespace UnityEngine.Purchasing
 
             if (products.Count > 0)
                 StoreController = new LocalStoreController(new ProductCollection(products.ToArray()));
+        }
+
+        /// <summary>
+        /// Buys the button's product: nothing is paid here, so the purchase completes only for a product that already
+        /// holds a receipt, and is declined otherwise.
+        /// </summary>
+        public void InitiatePurchase(IAPButton button)
+        {
+            Product product = StoreController.products.WithID(button.productId);
+            if (product.hasReceipt)
+                button.onPurchaseComplete.Invoke(product);
+            else
+                button.onPurchaseFailed.Invoke(product, PurchaseFailureReason.PaymentDeclined);
         }
 
         /// <summary>

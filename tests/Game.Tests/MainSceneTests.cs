@@ -5,6 +5,7 @@ using NAudio.Wave;
 using System.Text;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -176,5 +177,51 @@ public class MainSceneTests : EngineTest
         popup.ShowAdsToGetLives();
         Assert.True(Until(() => GameUIManager.UserData.currentLife == 12));
         Assert.True(Until(() => !popup.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void BuyButtonOnTheUnpaidStoreGrantsAndSavesNothing()
+    {
+        StartScene();
+        GameUIManager.instance.popupIAP.Show();
+        string saved = PlayerPrefs.GetString("UserData");
+        Scenes.Find("ButtonVip").GetComponent<Button>().onClick.Invoke();
+        Assert.False(GameUIManager.UserData.vip);
+        Assert.Equal(saved, PlayerPrefs.GetString("UserData"));
+    }
+
+    [Fact]
+    public void RestoredVipReceiptGrantsVipAndHidesTheBuyButtons()
+    {
+        StartScene();
+        var popup = GameUIManager.instance.popupIAP;
+        try
+        {
+            CodelessIAPStoreListener.SetReceiptForTest("com.evvezo.db.vip", "receipt");
+            Scenes.Find("ButtonRestore").GetComponent<Button>().onClick.Invoke();
+        }
+        finally
+        {
+            CodelessIAPStoreListener.SetReceiptForTest("com.evvezo.db.vip", null);
+        }
+        Assert.Contains("\"vip\":true", PlayerPrefs.GetString("UserData"));
+        popup.Show();
+        Assert.True(popup.isVip.activeSelf);
+        Assert.False(popup.buttonVip.activeSelf || popup.buttonVipDisCount.activeSelf || popup.buttonRemoveAds.activeSelf);
+    }
+
+    [Fact]
+    public void LockedStageUnlockedByAVideoBecomesPlayable()
+    {
+        StartScene();
+        Assert.True(Until(() => IronSource.Agent.isRewardedVideoAvailable()));
+        Card(1).Click();
+        Assert.True(Until(() => StageListView.instance.uiListView.currentIndex == 1));
+        Card(1).Click();
+        Scenes.Find("WatchAdsToUnlockButton").GetComponent<Button>().onClick.Invoke();
+        Assert.True(Until(() => Card(1).stage.unlockTemp > DateTime.Now.Ticks));
+        Assert.InRange(new DateTime(Card(1).stage.unlockTemp) - DateTime.Now, TimeSpan.FromMinutes(59), TimeSpan.FromMinutes(60));
+        Card(1).Click();
+        Assert.True(Until(() => GameUIManager.instance.loadStageCanvas.gameObject.activeSelf));
     }
 }
