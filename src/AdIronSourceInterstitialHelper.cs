@@ -198,6 +198,7 @@ public class AdIronSourceInterstitialHelper : AdsHelper
     private void ShowFailedEvent(IronSourceError obj)
     {
         UIToast.Hide(true);
+        AdsHelper.isShowing = false;
 
         // Resets flags so the next Load requests a fresh ad.
         available = false;
@@ -215,7 +216,6 @@ public class AdIronSourceInterstitialHelper : AdsHelper
 
     private void ShowSucceededEvent()
     {
-        AdsHelper.isShowing = false;
         // A shown ad is consumed. Reset before Load(false) below so it requests the next one.
         available = false;
         isLoading = false;

@@ -150,6 +150,8 @@ public class AdIronSourceVideoRewardHelper : AdsHelper
         if (UIToast.instance)
             UIToast.Hide(true);
 
+        AdsHelper.isShowing = false;
+
         if (obj != null)
         {
             UILog.LogError("[IronSource] RewardedVideoShowFailed: " + obj.getErrorCode() + " - Description: " + obj.getDescription());

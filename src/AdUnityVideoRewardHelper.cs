@@ -4,6 +4,8 @@ using UnityEngine.Advertisements;
 
 public class AdUnityVideoRewardHelper : AdsHelper
 {
+    private RewardedFinishedEvent onShowFinished;
+
     private void OnEnable()
     {
         available = Advertisement.IsReady(placementName);
@@ -17,17 +19,18 @@ public class AdUnityVideoRewardHelper : AdsHelper
     {
         if (ConnectionHelper.IsConnected) {
             // Availability is rechecked only while it is false; once true it is not rechecked
-            // here.
+            // here, and a show spends it.
             if (!available) available = Advertisement.IsReady(placementName);
 
             AnalyticsHelper.ShowAd("[UnityAd] " + placementName, "RewardedVideo " + available);
             if (available)
             {
-                OnFinished = onFinished;
+                onShowFinished = onFinished;
                 UILog.Log("[UnityAd] RewardedVideo: Show");
 
                 UIToast.ShowLoading(LocalizationHelper.Key("CheckingVideo"), 3);
                 Advertisement.Show(placementName, new ShowOptions { resultCallback = ResultCallback });
+                available = false;
             }
             else if (!available)
             {
@@ -61,15 +64,17 @@ public class AdUnityVideoRewardHelper : AdsHelper
         {
             case ShowResult.Finished:
                 UILog.Log("[UnityAd] " + placementName + " Finished - Offer a reward to the player");
-                // The reward runs only if a callback was passed; Show() with no argument finishes
-                // without granting anything.
+                // OnFinished runs before the callback passed to Show; Show() with no argument runs
+                // OnFinished alone.
                 if (OnFinished != null) OnFinished.Invoke();
+                if (onShowFinished != null) onShowFinished.Invoke();
                 break;
             case ShowResult.Skipped:
                 UILog.Log("[UnityAd] " + placementName + " Skipped - Do NOT reward the player");
-                // Skips normally withhold the reward, but the "video" placement still calls
-                // OnFinished when skipped.
+                // Skips normally withhold the reward, but the "video" placement still rewards
+                // when skipped.
                 if (placementName == "video" && OnFinished != null) OnFinished.Invoke();
+                if (placementName == "video" && onShowFinished != null) onShowFinished.Invoke();
                 break;
             case ShowResult.Failed:
                 UILog.LogError("[UnityAd] " + placementName + " Failed to show");

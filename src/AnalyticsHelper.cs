@@ -36,7 +36,7 @@ public class  AnalyticsHelper : MonoBehaviour {
     /// <param name="_process">Process completed in the track.</param>
     /// <param name="_perfect">Perfect grade received in the track.</param>
     public static void LogTrack(string _event, int _rank = 0, int _process = 0, int _perfect = 0) {
-        if (instance == null && GameUIManager.curStage != null && UILog.isDebugMode) {
+        if (instance == null || GameUIManager.curStage == null || UILog.isDebugMode) {
             return;
         }
 
@@ -88,7 +88,7 @@ public class  AnalyticsHelper : MonoBehaviour {
     /// Logs the most hardest track with total play and total play end.
     /// </summary>
     public static void MostHardTrack (int count = 0) {
-        if (instance == null && GameUIManager.curStage != null && GameUIManager.curTrack != null) {
+        if (instance == null || GameUIManager.curStage == null || GameUIManager.curTrack == null) {
             return;
         }
 
@@ -244,7 +244,7 @@ public class  AnalyticsHelper : MonoBehaviour {
         // The generic ShowAd event is logged first, before and independently of the Firebase-only
         // events below.
         ShowAd("ShowAd_Rewarded", placementName);
-        if (instance == null && GameUIManager.UserData != null && GameUIManager.curTrack != null) {
+        if (instance == null || GameUIManager.UserData == null) {
             return;
         }
 
@@ -284,7 +284,7 @@ public class  AnalyticsHelper : MonoBehaviour {
     /// <param name="eventName">Name of the event for ad shown.</param>
     /// <param name="_action">Action related to the ad shown.</param>
     public static void ShowAd (string eventName, string _action) {
-        if (instance == null && GameUIManager.UserData != null && GameUIManager.curTrack != null) {
+        if (instance == null || GameUIManager.UserData == null) {
             return;
         }
 
@@ -423,7 +423,7 @@ public class  AnalyticsHelper : MonoBehaviour {
     /// </summary>
     /// <param name="actionName">Name of the level process action.</param>
     public static void LevelProcess (string actionName) {
-        if (instance == null && GameUIManager.UserData != null && GameUIManager.UserData.stages != null && GameUIManager.UserData.tracks != null && UILog.isDebugMode) {
+        if (instance == null || GameUIManager.UserData == null || GameUIManager.UserData.stages == null || GameUIManager.UserData.tracks == null || GameUIManager.curStage == null || UILog.isDebugMode) {
             return;
         }
 

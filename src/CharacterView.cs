@@ -121,12 +121,13 @@ public class CharacterView : MonoBehaviour
             description.text = "!?";
         }
 
-        // FillData calls OnSelect for the saved character, which updates the list info and plays
-        // the sound on every fill.
+        // FillData selects the saved character, which updates the list info and plays the sound on
+        // every fill: turning its toggle on calls OnSelect, and a toggle already on gets the call here.
         if (GameUIManager.UserData.currentChar == data.index)
         {
+            bool wasOn = characterToggle.isOn;
             characterToggle.isOn = true;
-            OnSelect();
+            if (wasOn) OnSelect();
         }
         else
         {

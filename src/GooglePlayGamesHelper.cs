@@ -97,8 +97,8 @@ public class GooglePlayGamesHelper : MonoBehaviour
     }
 
     /// <summary>
-    /// Every branch, including the exception handler, syncs the toggle and the stored flag and then
-    /// reports the result. actionOnDone may be null.
+    /// Every branch, including the exception handler, syncs the toggle (when one is assigned) and
+    /// the stored flag and then reports the result. actionOnDone may be null.
     /// </summary>
     public void SignIn(System.Action<bool> actionOnDone)
     {
@@ -123,7 +123,8 @@ public class GooglePlayGamesHelper : MonoBehaviour
 
                     // The toggle shows the platform's actual state, not the success flag passed to
                     // this callback.
-                    authenticatedToggle.isOn = Social.localUser.authenticated;
+                    if (authenticatedToggle != null)
+                        authenticatedToggle.isOn = Social.localUser.authenticated;
                     PlayerPrefs.SetInt("authenticated", success ? 1 : 0);
                     PlayerPrefs.Save();
                     if (actionOnDone != null)
@@ -132,7 +133,8 @@ public class GooglePlayGamesHelper : MonoBehaviour
             }
             else
             {
-                authenticatedToggle.isOn = Social.localUser.authenticated;
+                if (authenticatedToggle != null)
+                    authenticatedToggle.isOn = Social.localUser.authenticated;
                 PlayerPrefs.SetInt("authenticated", Social.localUser.authenticated ? 1 : 0);
                 PlayerPrefs.Save();
                 if (actionOnDone != null)
@@ -141,7 +143,8 @@ public class GooglePlayGamesHelper : MonoBehaviour
         }
         catch (Exception x)
         {
-            authenticatedToggle.isOn = Social.localUser.authenticated;
+            if (authenticatedToggle != null)
+                authenticatedToggle.isOn = Social.localUser.authenticated;
             UILog.LogError("[GPGHelper] Authenticate: " + x.Message);
             PlayerPrefs.SetInt("authenticated", Social.localUser.authenticated ? 1 : 0);
             PlayerPrefs.Save();
@@ -153,7 +156,8 @@ public class GooglePlayGamesHelper : MonoBehaviour
     public void SignOut()
     {
         PlayGamesPlatform.Instance.SignOut();
-        authenticatedToggle.isOn = Social.localUser.authenticated;
+        if (authenticatedToggle != null)
+            authenticatedToggle.isOn = Social.localUser.authenticated;
         PlayerPrefs.SetInt("authenticated", Social.localUser.authenticated ? 1 : 0);
         PlayerPrefs.Save();
     }
@@ -309,11 +313,7 @@ public class GooglePlayGamesHelper : MonoBehaviour
                     {
                         if (onDone)
                         {
-                            PlayGamesPlatform.Instance.IncrementAchievement(id, step, (bool success) =>
-                            {
-                                if (actionOnDone != null)
-                                    actionOnDone.Invoke(success);
-                            });
+                            AchievementIncrementing(actionOnDone, id, step);
                         }
                     });
                 }

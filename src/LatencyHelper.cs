@@ -50,7 +50,7 @@ public class LatencyHelper : MonoBehaviour
         {
             musicAudioSource.pitch = 1;
             musicAudioSource.Play();
-            while (musicAudioSource.time < (elapsedTime + timePerFrame))
+            while (musicAudioSource.time < timePerFrame)
             {
                 // If the music stops before that point, the game is never started.
                 if (!musicAudioSource.isPlaying)

@@ -301,16 +301,14 @@ public class MidiHelper : MonoBehaviour
     {
         NoteGeneration.LoadFileContent(data, (Evvezo.Data.Difficulty) midiType, result =>
         {
-            // result is used here before the null check below, so a null result would throw at
-            // this line.
-            if (result.Count > 0)
+            if (result != null && result.Count > 0)
             {
                 UILog.Log("[GetNotesByAma]: Total: " + result.Count + " Difficulty: " + (MidiType)midiType
                     + " MultiCount: " + result.Count(x => x.type == NoteDataType.MULTI_NOTE), false);
             }
             else
             {
-                UILog.LogError("[GetNotesByAma]: Total: " + result.Count + " Difficulty: " + (MidiType)midiType);
+                UILog.LogError("[GetNotesByAma]: Total: " + (result != null ? result.Count : 0) + " Difficulty: " + (MidiType)midiType);
             }
 
             if (result != null && result.Any())

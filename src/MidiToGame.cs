@@ -955,9 +955,9 @@ public class MidiToGame
         List<List<double>> note3Split = new List<List<double>>();
         for (int i = 0; i < 20; i++)
         {
-            // This splits the song into 20 time slices of 5% each. The bounds are strict, so a
-            // note exactly on a boundary, including the last note, is counted in no slice.
-            List<double> noteSplit = tempList.Where(x => x > (i * 0.05f * totalNotes) && x < ((i + 1) * 0.05f * totalNotes)).ToList();
+            // This splits the song into 20 time slices of 5% each. A note exactly on a boundary,
+            // the last note included, is counted in the slice that ends there.
+            List<double> noteSplit = tempList.Where(x => x > (i * 0.05f * totalNotes) && x <= ((i + 1) * 0.05f * totalNotes)).ToList();
             note3Split.Add(noteSplit);
         }
 

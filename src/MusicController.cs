@@ -54,11 +54,11 @@ public class MusicController: MonoBehaviour
 
 	void LateUpdate ()
 	{
-		if(controlsToggle.isOn)
+		if(controlsToggle && controlsToggle.isOn)
 		{
 			if(playOrStopIcon)
 			{
-				if(isFakePlaying){	playOrStopIcon.text = "\uE102";}
+				if(IsFakePlaying){	playOrStopIcon.text = "\uE102";}
 				else		{	playOrStopIcon.text = "\uE15B";}
 			}
 		}

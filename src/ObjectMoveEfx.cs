@@ -59,8 +59,7 @@ public class ObjectMoveEfx : MonoBehaviour
 
         while (t < animClip.length)
         {
-            // An "Idle" clip hides both sprites and never moves the object, and t is not advanced
-            // in that branch, so this loop keeps running without end.
+            // An "Idle" clip hides both sprites and never moves the object for the clip's length.
             if (!animClip.name.Contains("Idle"))
             {
                 star.SetAlpha(1);
@@ -79,6 +78,7 @@ public class ObjectMoveEfx : MonoBehaviour
             {
                 star.SetAlpha(0);
                 circle.SetAlpha(0);
+                t += Time.deltaTime;
             }
             yield return null;
         }

@@ -34,6 +34,7 @@ public class PopupIAP : MonoBehaviour {
 	DateTime discountEndTime;
 	DateTime discountStartTime;
 	UIAnimation anim;
+	Coroutine discountCountDown;
 
 	void Awake() {
 		instance = this;
@@ -90,12 +91,12 @@ public class PopupIAP : MonoBehaviour {
 
 	void OnEnable() {
 		if (IsTimeOfDiscount) {
-			StartCoroutine(DiscountCountDown());
+			discountCountDown = StartCoroutine(DiscountCountDown());
 		}
 	}
 
 	void OnDisable() {
-		StopCoroutine(DiscountCountDown());
+		if (discountCountDown != null) StopCoroutine(discountCountDown);
 	}
 
 	IEnumerator DiscountCountDown() {

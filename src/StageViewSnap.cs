@@ -406,13 +406,13 @@ public class StageViewSnap : MonoBehaviour
             {
                 // For a locked stage the message names the previous track. If that track is not
                 // found, no popup is shown.
-                var prevStage = GameUIManager.UserData.stages.FirstOrDefault(x => x.index == stage.index - 1 && !string.IsNullOrEmpty(stage.id));
+                var prevStage = GameUIManager.UserData.stages.FirstOrDefault(x => x.index == stage.index - 1 && !string.IsNullOrEmpty(x.id));
                 if (prevStage != null)
                 {
                     var prevTrack = GameUIManager.UserData.tracks.FirstOrDefault(x => x.id == prevStage.id);
                     if (prevStage.unlockType == 1 && prevStage.unlockTemp >= DateTime.Now.Ticks)
                     {
-                        prevTrack = GameUIManager.UserData.tracks.FirstOrDefault(x => x.index == track.index - 2 && !string.IsNullOrEmpty(track.id));
+                        prevTrack = GameUIManager.UserData.tracks.FirstOrDefault(x => x.index == track.index - 2 && !string.IsNullOrEmpty(x.id));
                     }
 
                     if (prevTrack != null)

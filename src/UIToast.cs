@@ -23,6 +23,7 @@ public class UIToast : MonoBehaviour
 
     float timeAutoHide;
     float elapsedTime;
+    Coroutine hideNotification;
     RectTransform rectTransform;
     private void Awake()
     {
@@ -165,9 +166,10 @@ public class UIToast : MonoBehaviour
             deActiveObject.SetActive(true);
         }
 
-        // Each call starts another coroutine on UIManager.instance. elapsedTime is shared and
-        // reset to 0, so earlier waits restart too, and all of them end together.
-        UIManager.instance.StartCoroutine(HideNotification());
+        // Each call replaces the wait on UIManager.instance, which starts again from 0.
+        if (hideNotification != null)
+            UIManager.instance.StopCoroutine(hideNotification);
+        hideNotification = UIManager.instance.StartCoroutine(HideNotification());
     }
 
     /// <summary>

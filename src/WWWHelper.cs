@@ -177,12 +177,11 @@ public class WWWHelper : MonoBehaviour
                         {
                             var contentData = www.bytes;
                             // This branch runs only when the file appeared during the download.
-                            // OpenOrCreate does not truncate, so a shorter download than the old
-                            // file would leave the old file's tail bytes in place.
+                            // Create truncates, so no tail of the old file stays.
                             if (File.Exists(path))
                             {
                                 UILog.Log("[DoGetContent] Override: " + fileName + "\n" + path, false);
-                                using (var stream = File.Open(path, FileMode.OpenOrCreate))
+                                using (var stream = File.Open(path, FileMode.Create))
                                 {
                                     stream.Write(contentData, 0, contentData.Length);
                                     stream.Close();
@@ -306,13 +305,13 @@ public class WWWHelper : MonoBehaviour
                     {
                         UILog.Log("[Post]:\nUrl: " + HideUrl(url) + "\nResult: " + www.text, false);
                         var serializer = JsonUtility.FromJson<T>(www.text);
-                        // If FromJson returns null, no branch calls result, so the caller never
-                        // gets a reply.
+                        // A body that maps to null is answered like a parse failure.
                         if (serializer != null)
                         {
                             result(1, serializer);
                             yield break;
                         }
+                        result(405, null);
                     }
                     catch (Exception e)
                     {
@@ -550,8 +549,8 @@ public class WWWHelper : MonoBehaviour
                 }
                 else
                 {
-                    // Only AudioClip, byte[] and string are handled. For any other T, or for empty
-                    // content when deleteIfError is false, result is never called.
+                    // Only AudioClip, byte[] and string are handled. Any other T, or empty content,
+                    // gets 407; deleteIfError also deletes the file for empty content.
                     if (typeof(T) == typeof(AudioClip))
                     {
                         AudioClip clip = localWWW.GetAudioClip(false, false);
@@ -567,8 +566,8 @@ public class WWWHelper : MonoBehaviour
                                 AnalyticsHelper.LoadContentError("OpenFile");
                                 UILog.LogError("[DoLoadFile] Error Delete " + path + " ");
                                 File.Delete(path);
-                                result(407, null);
                             }
+                            result(407, null);
                         }
                     }
                     else if (typeof(T) == typeof(byte[]))
@@ -588,8 +587,8 @@ public class WWWHelper : MonoBehaviour
                                 AnalyticsHelper.LoadContentError("OpenFile");
                                 UILog.LogError("[DoLoadFile] Error Delete " + path + " ");
                                 File.Delete(path);
-                                result(407, null);
                             }
+                            result(407, null);
                         }
                     }
                     else if (typeof(T) == typeof(string))
@@ -605,9 +604,13 @@ public class WWWHelper : MonoBehaviour
                             {
                                 UILog.LogError("[DoLoadFile] Error Delete " + path + " ");
                                 File.Delete(path);
-                                result(407, null);
                             }
+                            result(407, null);
                         }
+                    }
+                    else
+                    {
+                        result(407, null);
                     }
 
                     if (UILog.isDebugMode)
@@ -627,8 +630,7 @@ public class WWWHelper : MonoBehaviour
     public static IEnumerator DoLoadResourceAsync<T>(Action<int, T> result, string fileName) where T : class
     {
         ResourceRequest request = null;
-        // byte[] requests load a TextAsset, and `as T` on a TextAsset returns null for byte[], so
-        // this reports success with a null value.
+        // byte[] requests load a TextAsset and get its bytes.
         if (typeof(T) == typeof(TextAsset) || typeof(T) == typeof(byte[]))
         {
             request = Resources.LoadAsync<TextAsset>(fileName);
@@ -645,7 +647,7 @@ public class WWWHelper : MonoBehaviour
         // Check
         if (request != null && request.isDone && request.asset != null)
         {
-            result(1, request.asset as T);
+            result(1, typeof(T) == typeof(byte[]) ? ((TextAsset)request.asset).bytes as T : request.asset as T);
             yield break;
         }
         UILog.LogError("[DoLoadResourceAsync] " + fileName + " NOT found");
@@ -654,7 +656,7 @@ public class WWWHelper : MonoBehaviour
 
     /// <summary>
     /// Synchronous version of DoLoadResourceAsync: the load happens before the first yield, and the
-    /// same type rules and byte[] caveat apply.
+    /// same type rules apply.
     /// </summary>
     public static IEnumerator DoLoadResource<T>(Action<int, T> result, string fileName) where T : class
     {
@@ -671,7 +673,7 @@ public class WWWHelper : MonoBehaviour
         if (request != null)
         {
             UILog.Log("[DoLoadResource] " + fileName + " Success", false);
-            result(1, request as T);
+            result(1, typeof(T) == typeof(byte[]) ? ((TextAsset)request).bytes as T : request as T);
             yield break;
         }
         UILog.LogError("[DoLoadResource] " + fileName + " NOT fount");

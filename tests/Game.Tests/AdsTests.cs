@@ -123,15 +123,19 @@ public class AdsTests : EngineTest
     public void UnityRewardedVideoPaysThroughItsHelper()
     {
         var helper = Get<AdUnityVideoRewardHelper>("AdUnityVideoReward");
-        int paid = 0;
+        int paid = 0, inspector = 0;
+        helper.OnFinished.AddListener(() => inspector++);
         helper.Show(Pay(() => paid++));
         Assert.True(RunUntil(() => Advertisement.IsReady(helper.placementName)));
         helper.Show(Pay(() => paid++));
         Engine.RunFor(0.2f);
         Input.Touch(Vector3.zero);
-        Engine.RunFor(1.5f);
-        Assert.Equal(1, paid);
+        Assert.True(RunUntil(() => paid == 1));
+        Assert.Equal(1, inspector);
         Assert.Contains(Analytics.customEvents, e => e.Key == "[UnityAd] rewardedVideo" && (string)e.Value["action"] == "RewardedVideo True");
+
+        helper.Show();
+        Assert.Equal("RewardedVideo False", Analytics.customEvents.Last().Value["action"]);
     }
 
     [Fact]
@@ -181,6 +185,23 @@ public class AdsTests : EngineTest
         Assert.True(PlayGamesPlatform.Instance.GetAchievement(GPGSIds.achievement_get_25_stars).IsUnlocked);
         Assert.True(PlayGamesPlatform.Instance.GetAchievement(GPGSIds.achievement_unlock_one_stage).IsUnlocked);
         Assert.Equal(new[] { true, true, true, true, true }, results);
+    }
+
+    [Fact]
+    public void GooglePlayGamesSignsInWithoutAToggleAndUnlocksAnAchievementAfterSignIn()
+    {
+        var games = Get<GooglePlayGamesHelper>("GooglePlayGames");
+        games.authenticatedToggle = null;
+        Engine.Frame(0.02f);
+        int saved = 0;
+        games.SaveGameData<UserData>(s => saved = s, new UserData());
+        Assert.Equal(1, saved);
+
+        PlayGamesPlatform.Instance.SignOut();
+        var results = new List<bool>();
+        games.AchievementIncrementing(results.Add, GPGSIds.achievement_unlock_one_stage, 1, true);
+        Assert.Equal(new[] { true }, results);
+        Assert.True(PlayGamesPlatform.Instance.GetAchievement(GPGSIds.achievement_unlock_one_stage).IsUnlocked);
     }
 
     static string BestScore()
@@ -237,6 +258,25 @@ public class AdsTests : EngineTest
         UILog.isDebugMode = true;
         AnalyticsHelper.LogEvent("Dropped");
         Assert.Equal((unity + 1, firebase + 1), (Analytics.customEvents.Count, FirebaseAnalytics.loggedEvents.Count));
+    }
+
+    [Fact]
+    public void AnalyticsTrackAndAdEventsWaitForAStageAndUserData()
+    {
+        Engine.Frame(0.02f);
+        GameUIManager.curStage = null;
+        GameUIManager.curTrack = null;
+        int sent = Analytics.customEvents.Count;
+        AnalyticsHelper.LogTrack("Play");
+        AnalyticsHelper.MostHardTrack(3);
+        AnalyticsHelper.LevelProcess("Level");
+        Assert.Equal(sent, Analytics.customEvents.Count);
+
+        AnalyticsHelper.ShowAd("ShowAd_ToGetLifes", "Click");
+        Assert.Equal("Main", Analytics.customEvents.Last().Value["stage"]);
+        GameUIManager.UserData = null;
+        AnalyticsHelper.ShowAdRewarded_Success("OnGetLifes");
+        Assert.Equal(sent + 1, Analytics.customEvents.Count);
     }
 
     [Fact]

@@ -150,11 +150,14 @@ public class AudioTests : EngineTest
     {
         server.Add("score", Encoding.UTF8.GetBytes("{\"name\":\"ann\",\"score\":7}"));
         server.Add("denied", new byte[0], 401);
+        server.Add("none", Encoding.UTF8.GetBytes("null"));
         var headers = new Dictionary<string, string> { { "Content-Type", "application/json" } };
         var results = new List<(int, Reply)>();
         WWWHelper.Post<Reply>(server.url + "score", Encoding.UTF8.GetBytes("{}"), headers, (c, r) => results.Add((c, r)));
         WWWHelper.Post<Reply>(server.url + "denied", Encoding.UTF8.GetBytes("{}"), headers, (c, r) => results.Add((c, r)));
-        Assert.True(Until(() => results.Count == 2));
+        WWWHelper.Post<Reply>(server.url + "none", Encoding.UTF8.GetBytes("{}"), headers, (c, r) => results.Add((c, r)));
+        Assert.True(Until(() => results.Count == 3));
+        Assert.Contains(results, r => r.Item1 == 405 && r.Item2 == null);
 
         var ok = results.Single(r => r.Item1 == 1).Item2;
         Assert.Equal(("ann", 7), (ok.name, ok.score));
@@ -175,6 +178,23 @@ public class AudioTests : EngineTest
         var sprite = Run<Sprite>(r => WWWHelper.DoDownloadImg(server.url + "icon.png", r));
         Assert.Equal((40f, 30f, 20f, 15f), (sprite.rect.width, sprite.rect.height, sprite.pivot.x, sprite.pivot.y));
         Assert.Null(Run<Sprite>(r => WWWHelper.DoDownloadImg(server.url + "gone.png", r)));
+    }
+
+    [Fact]
+    public void LoadFileAnswersEmptyOrUnknownContentAndResourcesGiveBytes()
+    {
+        string path = Path.Combine(dataPath, "empty.txt");
+        File.WriteAllText(path, "");
+        var codes = new List<int>();
+        WWWHelper.LoadFile<string>((c, v) => codes.Add(c), path);
+        WWWHelper.LoadFile<Reply>((c, v) => codes.Add(c), Path.Combine(ProjectPath("Resources"), "Localization.json"));
+        Assert.True(Until(() => codes.Count == 2));
+        Assert.Equal(new[] { 407, 407 }, codes);
+        Assert.True(File.Exists(path));
+
+        byte[] localization = File.ReadAllBytes(Path.Combine(ProjectPath("Resources"), "Localization.json"));
+        Assert.Equal(localization, Run<byte[]>(r => WWWHelper.DoLoadResource<byte[]>((c, v) => r(v), "Localization")));
+        Assert.Equal(localization, Run<byte[]>(r => WWWHelper.DoLoadResourceAsync<byte[]>((c, v) => r(v), "Localization")));
     }
 
     [Fact]
@@ -263,6 +283,9 @@ public class AudioTests : EngineTest
         Assert.False(controls.activeSelf);
         Scenes.Find("ControlsToggle").GetComponent<Toggle>().isOn = true;
         Assert.True(controls.activeSelf);
+
+        Scenes.Set(controller, "controlsToggle", null);
+        typeof(MusicController).GetMethod("LateUpdate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(controller, null);
     }
 
     [Fact]

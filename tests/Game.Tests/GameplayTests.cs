@@ -175,6 +175,20 @@ public class GameplayTests : EngineTest
     }
 
     [Fact]
+    public void LatencyHelperStartsThePlayerOnceTheMusicPassesTheLatency()
+    {
+        StartScene();
+        var latency = Scenes.Find("LatencyHelper");
+        latency.GetComponent<UnityEngine.UI.Slider>().value = 0.2f;
+        var music = latency.GetComponent<AudioSource>();
+        music.clip = AudioClip.FromWav("made", File.ReadAllBytes(Path.Combine(dataPath, "made.wav")));
+        var helper = latency.GetComponent<LatencyHelper>();
+        helper.StartCoroutine((System.Collections.IEnumerator)typeof(LatencyHelper).GetMethod("StartGameAfterMusic", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(helper, null));
+        Assert.True(Until(() => GameUIManager.GameStatus == GameStatus.PLAY));
+        Assert.InRange(music.time, 0.2f, 0.3f);
+    }
+
+    [Fact]
     public void StarEfxReachesItsTargetThenRecyclesAndDropsANaNTarget()
     {
         var efx = Make<TrailRenderer>("Efx").gameObject.AddComponent<Animator>().gameObject.AddComponent<ObjectMoveEfx>();
@@ -193,6 +207,12 @@ public class GameplayTests : EngineTest
         efx.gameObject.SetActive(true);
         efx.Run(ObjectMoveType.CIRCLE, Vector3.zero, new Vector3(float.NaN, 0, 0), 0, 0, Vector3.zero, () => done = true);
         Assert.False(efx.gameObject.activeSelf || done);
+
+        efx.gameObject.SetActive(true);
+        efx.zoomClips = new[] { new AnimationClip { name = "Idle", length = 0.4f } };
+        efx.Run(ObjectMoveType.STAR, Vector3.zero, Vector3.one, 0, 0, Vector3.zero, () => done = true);
+        Assert.True(RunUntil(() => done, 5f));
+        Assert.False(efx.gameObject.activeSelf);
     }
 
     [Fact]

@@ -84,7 +84,7 @@ public class RoadTests
         Assert.Equal(new[] { "3", "song" }, row.Take(2));
         Assert.Equal(20.4f, float.Parse(row[2]));
         Assert.Equal("0", row[4]);
-        Assert.Equal(49, row.Skip(5).Take(20).Sum(int.Parse));
+        Assert.Equal(50, row.Skip(5).Take(20).Sum(int.Parse));
         Assert.Equal(new[] { "10", "0", "0", "0", "19", "10" }, row.Skip(25));
     }
 

@@ -73,6 +73,13 @@ public class UITests : EngineTest
         Engine.RunFor(1f);
         Assert.False(toast.activeSelf);
 
+        UIToast.ShowNotice("One", 1);
+        Engine.RunFor(0.5f);
+        UIToast.ShowNotice("Two", 1);
+        Engine.RunFor(0.85f);
+        Assert.True(toast.activeSelf);
+        Engine.RunFor(1f);
+
         UIToast.ShowNotice("");
         Engine.RunFor(0.5f);
         Assert.False(toast.activeSelf);
