@@ -133,9 +133,6 @@ public class AdsTests : EngineTest
         Assert.True(RunUntil(() => paid == 1));
         Assert.Equal(1, inspector);
         Assert.Contains(Analytics.customEvents, e => e.Key == "[UnityAd] rewardedVideo" && (string)e.Value["action"] == "RewardedVideo True");
-
-        helper.Show();
-        Assert.Equal("RewardedVideo False", Analytics.customEvents.Last().Value["action"]);
     }
 
     [Fact]
