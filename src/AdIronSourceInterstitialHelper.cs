@@ -167,14 +167,14 @@ public class AdIronSourceInterstitialHelper : AdsHelper
         }
     }
 
-    private void LoadFailedEvent(IronSourceError obj)
+    private void LoadFailedEvent(IronSourceError error)
     {
         available = false;
         isLoading = false;
 
-        if (obj != null)
+        if (error != null)
         {
-            UILog.LogError("[IronSource] Interstitial: LoadFailed: " + obj.getErrorCode() + " - Description: " + obj.getDescription());
+            UILog.LogError("[IronSource] Interstitial: LoadFailed: " + error.getErrorCode() + " - Description: " + error.getDescription());
         }
         else
         {
@@ -195,7 +195,7 @@ public class AdIronSourceInterstitialHelper : AdsHelper
         AdsHelper.isShowing = false;
     }
 
-    private void ShowFailedEvent(IronSourceError obj)
+    private void ShowFailedEvent(IronSourceError error)
     {
         UIToast.Hide(true);
         AdsHelper.isShowing = false;
@@ -204,9 +204,9 @@ public class AdIronSourceInterstitialHelper : AdsHelper
         available = false;
         isLoading = false;
 
-        if (obj != null)
+        if (error != null)
         {
-            UILog.LogError("[IronSource] Interstitial: ShowFailed: " + obj.getErrorCode() + " - Description: " + obj.getDescription());
+            UILog.LogError("[IronSource] Interstitial: ShowFailed: " + error.getErrorCode() + " - Description: " + error.getDescription());
         }
         else
         {

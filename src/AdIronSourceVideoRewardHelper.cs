@@ -119,10 +119,10 @@ public class AdIronSourceVideoRewardHelper : AdsHelper
         }
     }
 
-    private void AvailabilityChangedEvent(bool obj)
+    private void AvailabilityChangedEvent(bool isAvailable)
     {
         // The SDK's own value replaces whatever Show last stored.
-        available = obj;
+        available = isAvailable;
     }
 
     private void ClosedEvent()
@@ -133,7 +133,7 @@ public class AdIronSourceVideoRewardHelper : AdsHelper
         AdsHelper.isShowing = false;
     }
 
-    private void ClickedEvent(IronSourcePlacement obj)
+    private void ClickedEvent(IronSourcePlacement placement)
     {
         AppsFlyerHelper.Log(AppsFlyerHelper.eventId.video_ads_click);
 
@@ -145,16 +145,16 @@ public class AdIronSourceVideoRewardHelper : AdsHelper
         }
     }
 
-    private void ShowFailedEvent(IronSourceError obj)
+    private void ShowFailedEvent(IronSourceError error)
     {
         if (UIToast.instance)
             UIToast.Hide(true);
 
         AdsHelper.isShowing = false;
 
-        if (obj != null)
+        if (error != null)
         {
-            UILog.LogError("[IronSource] RewardedVideoShowFailed: " + obj.getErrorCode() + " - Description: " + obj.getDescription());
+            UILog.LogError("[IronSource] RewardedVideoShowFailed: " + error.getErrorCode() + " - Description: " + error.getDescription());
         }
         else
         {

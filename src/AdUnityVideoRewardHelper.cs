@@ -55,12 +55,12 @@ public class AdUnityVideoRewardHelper : AdsHelper
         }
     }
 
-    private void ResultCallback(ShowResult obj)
+    private void ResultCallback(ShowResult result)
     {
         // Hides the loading toast opened in Show, whatever the result.
         if (UIToast.instance) UIToast.Hide(true);
 
-        switch (obj)
+        switch (result)
         {
             case ShowResult.Finished:
                 UILog.Log("[UnityAd] " + placementName + " Finished - Offer a reward to the player");

@@ -164,11 +164,11 @@ public class GooglePlayGamesHelper : MonoBehaviour
 
     public void GetStats()
     {
-        SignIn((bool onDone) =>
+        SignIn((bool signedIn) =>
         {
             ((PlayGamesLocalUser)Social.localUser).GetStats((CommonStatusCodes status, PlayerStats stats) =>
             {
-                if ((int)status <= 0 && stats.HasDaysSinceLastPlayed() != false)
+                if ((int)status <= 0 && stats.HasDaysSinceLastPlayed())
                 {
                 }
             });
@@ -193,9 +193,9 @@ public class GooglePlayGamesHelper : MonoBehaviour
                 // and actionOnDone is never called.
                 if (requireSignIn)
                 {
-                    SignIn((bool onDone) =>
+                    SignIn((bool signedIn) =>
                    {
-                       if (onDone)
+                       if (signedIn)
                        {
                            // The score is sent only after sign-in succeeds. A failed sign-in
                            // leaves actionOnDone uncalled.
@@ -224,7 +224,7 @@ public class GooglePlayGamesHelper : MonoBehaviour
            {
                try
                {
-                   PlayGamesPlatform.Instance.ShowLeaderboardUI(id, (UIStatus onDone) =>
+                   PlayGamesPlatform.Instance.ShowLeaderboardUI(id, (UIStatus status) =>
                    {
                    });
                }
@@ -240,9 +240,9 @@ public class GooglePlayGamesHelper : MonoBehaviour
     {
         ILeaderboard lb = PlayGamesPlatform.Instance.CreateLeaderboard();
         lb.id = id;
-        lb.LoadScores((onDone) =>
+        lb.LoadScores((loaded) =>
         {
-            if (onDone)
+            if (loaded)
             {
                 LeaderBoardLoadUsersAndDisplay(lb);
             }
@@ -309,9 +309,9 @@ public class GooglePlayGamesHelper : MonoBehaviour
             {
                 if (requireSignIn)
                 {
-                    SignIn((bool onDone) =>
+                    SignIn((bool signedIn) =>
                     {
-                        if (onDone)
+                        if (signedIn)
                         {
                             AchievementIncrementing(actionOnDone, id, step);
                         }
@@ -329,9 +329,9 @@ public class GooglePlayGamesHelper : MonoBehaviour
 
     public void AchievementsShow()
     {
-        SignIn((bool onDone) =>
+        SignIn((bool signedIn) =>
         {
-            if (onDone)
+            if (signedIn)
             {
                 Social.ShowAchievementsUI();
             }
@@ -349,9 +349,9 @@ public class GooglePlayGamesHelper : MonoBehaviour
             SaveCloud<T>(actionOnDone, data);
         else
         {
-            SignIn((bool onDone) =>
+            SignIn((bool signedIn) =>
             {
-                if (onDone)
+                if (signedIn)
                     SaveCloud<T>(actionOnDone, data);
                 else
                     actionOnDone.Invoke(-3);
@@ -370,9 +370,9 @@ public class GooglePlayGamesHelper : MonoBehaviour
             LoadCloud(actionOnDone);
         else
         {
-            SignIn((bool onDone) =>
+            SignIn((bool signedIn) =>
             {
-                if (onDone)
+                if (signedIn)
                     LoadCloud(actionOnDone);
                 else
                     actionOnDone.Invoke(-3, null);
@@ -511,7 +511,7 @@ public class GooglePlayGamesHelper : MonoBehaviour
 
     void OnLoadGameDone<T>(System.Action<int, T> actionOnDone, ISavedGameMetadata game) where T : class
     {
-        ((PlayGamesPlatform)Social.Active).SavedGame.ReadBinaryData((ISavedGameMetadata)game, (SavedGameRequestStatus status, byte[] savedData) =>
+        ((PlayGamesPlatform)Social.Active).SavedGame.ReadBinaryData(game, (SavedGameRequestStatus status, byte[] savedData) =>
         {
             // An empty slot reports Success with a null object, which is what a first load on a
             // new account sees.
@@ -563,8 +563,7 @@ public class GooglePlayGamesHelper : MonoBehaviour
         {
             try
             {
-                string r = JsonUtility.ToJson((T)data);
-                return r;
+                return JsonUtility.ToJson((T)data);
             }
             catch (Exception x)
             {
@@ -582,8 +581,7 @@ public class GooglePlayGamesHelper : MonoBehaviour
     {
         try
         {
-            T r = JsonUtility.FromJson<T>(data);
-            return r;
+            return JsonUtility.FromJson<T>(data);
         }
         catch (Exception x)
         {
