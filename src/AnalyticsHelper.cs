@@ -150,17 +150,17 @@ public class  AnalyticsHelper : MonoBehaviour {
             // 0 to 9 are kept, then "...", then characters 20 to 29. Under 3 characters the length
             // is 0, so the result is "..." followed by the whole URL.
             int length = urlAudio.Length / 3;
-            string firstPart = urlAudio.Substring(0, length) + "..." + urlAudio.Substring(length * 2);
+            string maskedUrlAudio = urlAudio.Substring(0, length) + "..." + urlAudio.Substring(length * 2);
 
             string urlMidi = GameUIManager.curTrack.urlMidi;
             int lengthMidi = urlMidi.Length / 3;
-            string secondPart = urlMidi.Substring(0, lengthMidi) + "..." + urlMidi.Substring(lengthMidi * 2);
+            string maskedUrlMidi = urlMidi.Substring(0, lengthMidi) + "..." + urlMidi.Substring(lengthMidi * 2);
 
             Dictionary<string, object> parameters = new Dictionary<string, object>() {
                 {"message", message},
                 { "trackId", GameUIManager.curTrack.id},
-                { "urlAudio", firstPart},
-                { "urlMidi", secondPart},
+                { "urlAudio", maskedUrlAudio},
+                { "urlMidi", maskedUrlMidi},
             };
 
             LogEvent("LoadContentError", parameters);
@@ -181,17 +181,17 @@ public class  AnalyticsHelper : MonoBehaviour {
             // Same masking as LoadContentError: the first and last thirds are kept and the middle
             // third becomes "...".
             int length = urlAudio.Length / 3;
-            string firstPart = urlAudio.Substring(0, length) + "..." + urlAudio.Substring(length * 2);
+            string maskedUrlAudio = urlAudio.Substring(0, length) + "..." + urlAudio.Substring(length * 2);
 
             string urlMidi = GameUIManager.curTrack.urlMidi;
             int lengthMidi = urlMidi.Length / 3;
-            string secondPart = urlMidi.Substring(0, lengthMidi) + "..." + urlMidi.Substring(lengthMidi * 2);
+            string maskedUrlMidi = urlMidi.Substring(0, lengthMidi) + "..." + urlMidi.Substring(lengthMidi * 2);
 
             Dictionary<string, object> parameters = new Dictionary<string, object>() {
                 {"message", message},
                 { "trackId", GameUIManager.curTrack.id},
-                { "urlAudio", firstPart},
-                { "urlMidi", secondPart},
+                { "urlAudio", maskedUrlAudio},
+                { "urlMidi", maskedUrlMidi},
             };
 
             LogEvent("LoadContentDone", parameters);

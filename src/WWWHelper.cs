@@ -121,11 +121,11 @@ public class WWWHelper : MonoBehaviour
                             // adds a fixed 0.25 s to totalTimeDownload, whatever the real gap was.
                             // For example, 512 KB received over 4 samples gives 512 / 1.0 = 512
                             // KB/s average.
-                            var downloadBytes = (www.bytesDownloaded - lastbytesDownloaded) / 1024f;
-                            bool isUpdateSpeed = Time.time - lastTimeDownload > 0.25f && downloadBytes > 0;
+                            var downloadedKB = (www.bytesDownloaded - lastbytesDownloaded) / 1024f;
+                            bool isUpdateSpeed = Time.time - lastTimeDownload > 0.25f && downloadedKB > 0;
                             if (isUpdateSpeed)
                             {
-                                speedDownload = downloadBytes;
+                                speedDownload = downloadedKB;
                                 totalTimeDownload += 0.25f;
                                 lastTimeDownload = Time.time;
                                 lastbytesDownloaded = www.bytesDownloaded;
@@ -304,11 +304,11 @@ public class WWWHelper : MonoBehaviour
                     try
                     {
                         UILog.Log("[Post]:\nUrl: " + HideUrl(url) + "\nResult: " + www.text, false);
-                        var serializer = JsonUtility.FromJson<T>(www.text);
+                        var data = JsonUtility.FromJson<T>(www.text);
                         // A body that maps to null is answered like a parse failure.
-                        if (serializer != null)
+                        if (data != null)
                         {
-                            result(1, serializer);
+                            result(1, data);
                             yield break;
                         }
                         result(405, null);
@@ -458,8 +458,7 @@ public class WWWHelper : MonoBehaviour
                 {
                     try
                     {
-                        var serializer = JsonUtility.FromJson<T>(www.text);
-                        result(serializer);
+                        result(JsonUtility.FromJson<T>(www.text));
                     }
                     catch (Exception e)
                     {
@@ -572,13 +571,13 @@ public class WWWHelper : MonoBehaviour
                     }
                     else if (typeof(T) == typeof(byte[]))
                     {
-                        byte[] stream = localWWW.bytes;
-                        if (stream.Length > 0)
+                        byte[] bytes = localWWW.bytes;
+                        if (bytes.Length > 0)
                         {
                             // The analytics label is "Midi" for every byte[] load, whatever the
                             // file holds.
                             AnalyticsHelper.LoadContentDone("Midi");
-                            result(1, stream as T);
+                            result(1, bytes as T);
                         }
                         else
                         {
@@ -593,10 +592,10 @@ public class WWWHelper : MonoBehaviour
                     }
                     else if (typeof(T) == typeof(string))
                     {
-                        string stream = localWWW.text;
-                        if (!string.IsNullOrEmpty(stream))
+                        string text = localWWW.text;
+                        if (!string.IsNullOrEmpty(text))
                         {
-                            result(1, stream as T);
+                            result(1, text as T);
                         }
                         else
                         {
@@ -660,20 +659,20 @@ public class WWWHelper : MonoBehaviour
     /// </summary>
     public static IEnumerator DoLoadResource<T>(Action<int, T> result, string fileName) where T : class
     {
-        object request = null;
+        object asset = null;
         if (typeof(T) == typeof(TextAsset) || typeof(T) == typeof(byte[]))
         {
-            request = Resources.Load<TextAsset>(fileName);
+            asset = Resources.Load<TextAsset>(fileName);
         }
         else if (typeof(T) == typeof(AudioClip))
         {
-            request = Resources.Load<AudioClip>(fileName);
+            asset = Resources.Load<AudioClip>(fileName);
         }
         // Check
-        if (request != null)
+        if (asset != null)
         {
             UILog.Log("[DoLoadResource] " + fileName + " Success", false);
-            result(1, typeof(T) == typeof(byte[]) ? ((TextAsset)request).bytes as T : request as T);
+            result(1, typeof(T) == typeof(byte[]) ? ((TextAsset)asset).bytes as T : asset as T);
             yield break;
         }
         UILog.LogError("[DoLoadResource] " + fileName + " NOT fount");
