@@ -32,7 +32,7 @@ public class CharacterView : MonoBehaviour
         {
             GameUIManager.curCharView = this;
             
-            string evn = "Lock";
+            string unlockType = "Lock";
             if (data.isUnlocked)
             {
                 // Reselecting the current character logs nothing, so a reselect sends no event.
@@ -43,12 +43,12 @@ public class CharacterView : MonoBehaviour
 
                     // An unlocked character whose unlockCost has reached costUnlock is reported as
                     // "Ads", otherwise as "Star".
-                    if (data.unlockCost >= data.costUnlock) evn = "Ads";
-                    else evn = "Star";
-                    AnalyticsHelper.CharacterSelect(data.id, evn);
+                    if (data.unlockCost >= data.costUnlock) unlockType = "Ads";
+                    else unlockType = "Star";
+                    AnalyticsHelper.CharacterSelect(data.id, unlockType);
                 } 
             }
-            else  AnalyticsHelper.CharacterSelect(data.id, evn);
+            else  AnalyticsHelper.CharacterSelect(data.id, unlockType);
 
             CharacterListView.instance.UpdateInfo();
             UIManager.SoundEfx("sfx_eyepop");

@@ -33,12 +33,12 @@ public class MapView : MonoBehaviour {
         // threshold.
         if (!string.IsNullOrEmpty(data.id)) {
             // Stars are the sum of rank over every stage. Example: ranks 3, 2 and 1 give 6.
-            var rank = GameUIManager.UserData.stages.Sum(x => x.rank);
+            var totalStars = GameUIManager.UserData.stages.Sum(x => x.rank);
             // Unlocks once the total reaches valueToUnlock; equal counts as unlocked.
-            if (rank < data.valueToUnlock) {
+            if (totalStars < data.valueToUnlock) {
                 data.isUnlocked = false;
                 mapToggle.interactable = data.isUnlocked;
-                description.text = LocalizationHelper.Key("Collect").ToLower() + "\n<color=#FFCC00>" + rank + "/" + data.valueToUnlock + "*</color>\n" + LocalizationHelper.Key("toUnlockIt").ToLower();
+                description.text = LocalizationHelper.Key("Collect").ToLower() + "\n<color=#FFCC00>" + totalStars + "/" + data.valueToUnlock + "*</color>\n" + LocalizationHelper.Key("toUnlockIt").ToLower();
             } else {
                 data.isUnlocked = true;
                 mapToggle.interactable = data.isUnlocked;

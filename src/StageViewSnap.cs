@@ -417,13 +417,13 @@ public class StageViewSnap : MonoBehaviour
 
                     if (prevTrack != null)
                     {
-                        int scale = 48;
+                        int trackNameSize = 48;
                         string mes = string.Empty;
-                        // value is the number of stars still missing. For example, cost 30 with 25
+                        // missingStars is the number of stars still missing. For example, cost 30 with 25
                         // stars gives 5 and the plural key. Anything of 1 or less uses the
                         // singular key.
-                        int value = stage.unlockCost - GameUIManager.totalStars;
-                        string starKey = value > 1 ? LocalizationHelper.Key("stars") : LocalizationHelper.Key("star");
+                        int missingStars = stage.unlockCost - GameUIManager.totalStars;
+                        string starKey = missingStars > 1 ? LocalizationHelper.Key("stars") : LocalizationHelper.Key("star");
 
                         // Group "B" shows the stars collected against the cost. Other groups name
                         // the previous track and the configured star count needed to unlock.
@@ -435,7 +435,7 @@ public class StageViewSnap : MonoBehaviour
                         else
                         {
                             mes = "<size=60>" + LocalizationHelper.Key("Oops").ToUpper() + "</size>\n\n" +
-                      LocalizationHelper.Key("YouMustGet") + " " + GameUIManager.GameConfig.starToUnlockNewStage + " " + LocalizationHelper.Key("starsOf") + "\n<size=" + scale + ">“" + prevTrack.name.Trim().ToUpper() + "”</size>\n" + LocalizationHelper.Key("toUnlockIt") + "!\n";
+                      LocalizationHelper.Key("YouMustGet") + " " + GameUIManager.GameConfig.starToUnlockNewStage + " " + LocalizationHelper.Key("starsOf") + "\n<size=" + trackNameSize + ">“" + prevTrack.name.Trim().ToUpper() + "”</size>\n" + LocalizationHelper.Key("toUnlockIt") + "!\n";
                         }
                         // The second argument tells the popup whether the stage unlocks by video.
                         UIMesBox.Unlock(mes, stage.unlockType == 1, GameUIManager.GameConfig.starToUnlockNewStage);
