@@ -29,8 +29,8 @@ public class GameDifficult
         float maxLevel = stageLevels.Max(x => x.level);
         // Levels are normalized by the highest key level, so with min 10, max 20 and level 3 of
         // max 6, the value is 15.
-        float va = valueMin + (valueMax - valueMin) * percentStage / maxLevel;
-        return (float) Math.Round(va, countRound);
+        float value = valueMin + (valueMax - valueMin) * percentStage / maxLevel;
+        return (float) Math.Round(value, countRound);
     }
 
     public static float[] getValueByPercent(int stage, float valueMin, float valueMax, StageLevel[] _stagePercent,

@@ -11,16 +11,16 @@ public class MapCorner : MonoBehaviour
         SpriteRenderer bottomSR = bottom.transform.GetChild(0).GetComponent<SpriteRenderer>();
         SpriteRenderer topSR = top.transform.GetChild(0).GetComponent<SpriteRenderer>();
 
-        Vector2 bS = bottomSR.size;
-        Vector2 tS = topSR.size;
+        Vector2 bottomSize = bottomSR.size;
+        Vector2 topSize = topSR.size;
 
         // Sizes are saved first because the size is reapplied after each sprite swap, so the tiled
         // or sliced size stays the same.
         bottomSR.sprite = MapChild.smallStartSprites;
-        bottomSR.size = bS;
+        bottomSR.size = bottomSize;
 
         topSR.sprite = MapChild.smallEndSprites;
-        topSR.size = tS;
+        topSR.size = topSize;
 
         bottom.SetLocalY(0);
         // Size is a local height, so top ends up size units above bottom in the parent's space.

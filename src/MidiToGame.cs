@@ -99,17 +99,17 @@ public class MidiToGame
         {
             double nextStep = i + 1 < tempList.Count ? tempList[i + 1] : 10000f;
 
-            // mapType values of 2 and above count as turn or jump pieces, and values below 2 do
+            // mapType values of UP and above count as turn or jump pieces, and values below 2 do
             // not. When there is no earlier piece, UP is the starting direction.
-            var lastJumpIndex = stepCode.LastOrDefault(c => (int)c.mapType >= 2);
-            MapType lastJumpMapType = lastJumpIndex != null ? lastJumpIndex.mapType : MapType.UP;
+            var lastTurn = stepCode.LastOrDefault(c => c.mapType >= MapType.UP);
+            MapType lastJumpMapType = lastTurn != null ? lastTurn.mapType : MapType.UP;
 
-            // lastUnitIsJump and nextStep are computed in each pass, but no later line reads them.
-            bool lastUnitIsJump = stepCode.Count == 0 ? false : (int)(Mathf.FloorToInt((float)stepCode[stepCode.Count - 1].mapType)) >= 2;
+            // lastUnitIsJump is computed in each pass, but no later line reads it.
+            bool lastUnitIsJump = stepCode.Count == 0 ? false : stepCode[stepCode.Count - 1].mapType >= MapType.UP;
             // A narrow road is allowed only when none is pending and this is not the padded last
             // time. The last turn must also not have been a jump, and it must lie at least
             // minDistanceForSmallRoad note-periods back. For example, 3 × msDefaultPerNote.
-            bool canSmall = !smallRoad && i < tempList.Count - 1 && lastJumpIndex != null && !lastJumpIndex.isJump && tempList[i] - lastJumpIndex.atTime >= GameUIManager.GameConfig.minDistanceForSmallRoad * msDefaultPerNote;
+            bool canSmall = !smallRoad && i < tempList.Count - 1 && lastTurn != null && !lastTurn.isJump && tempList[i] - lastTurn.atTime >= GameUIManager.GameConfig.minDistanceForSmallRoad * msDefaultPerNote;
 
             // tempPreAt still holds the second-to-last kept note time from the filter loop. So
             // star1 and star2 split the song by elapsed time. For example, with star1 = 0.4 and
@@ -211,7 +211,7 @@ public class MidiToGame
             // earlier turn, when the next note is too close to land, or when jumpCount has not
             // reached jumpMax. For example, (2.85 + 1) / (0.145 × 60) ≈ 0.443 s. In easy mode, it
             // is also removed once the level quota is used up.
-            if ((countGameLevel >= trackLevel && GameUIManager.easyMode) || (lastJumpIndex == null) || (nextStep - tempList[i] <= (jumpDistance + 1f) / (playerSpeed * 60f)) || jumpCount < jumpMax)
+            if ((countGameLevel >= trackLevel && GameUIManager.easyMode) || (lastTurn == null) || (nextStep - tempList[i] <= (jumpDistance + 1f) / (playerSpeed * 60f)) || jumpCount < jumpMax)
             {
                 randomMapType.Remove(lastJumpMapType);
             }
@@ -270,7 +270,7 @@ public class MidiToGame
 
             stepCode.Add(new PlayerState()
             {
-                mapType = (MapType)(i == 0 ? 1 : (int)currentMapType),
+                mapType = i == 0 ? MapType.NORMAL : currentMapType,
                 atTime = (float)tempList[i],
                 isJump = currentMapType == lastJumpMapType,
                 isSmall = smallRoad
@@ -283,7 +283,7 @@ public class MidiToGame
         // them, stepCode[i] throws.
         for (int i = 0; i < 10; i++)
         {
-            if ((int)stepCode[i].mapType >= 2)
+            if (stepCode[i].mapType >= MapType.UP)
             {
                 break;
             }
@@ -417,10 +417,10 @@ public class MidiToGame
         {
             double nextStep = i + 1 < tempList.Count ? tempList[i + 1] : 10000f;
 
-            var lastJumpIndex = stepCode.LastOrDefault(c => (int)c.mapType >= 2);
-            MapType lastJumpMapType = lastJumpIndex != null ? lastJumpIndex.mapType : MapType.UP;
+            var lastTurn = stepCode.LastOrDefault(c => c.mapType >= MapType.UP);
+            MapType lastJumpMapType = lastTurn != null ? lastTurn.mapType : MapType.UP;
 
-            bool lastUnitIsJump = stepCode.Count == 0 ? false : (int)(Mathf.FloorToInt((float)stepCode[stepCode.Count - 1].mapType)) >= 2;
+            bool lastUnitIsJump = stepCode.Count == 0 ? false : stepCode[stepCode.Count - 1].mapType >= MapType.UP;
 
             double atI = tempList[i];
 
@@ -480,7 +480,7 @@ public class MidiToGame
 
             stepCode.Add(new PlayerState()
             {
-                mapType = (MapType)(i == 0 ? 1 : (int)currentMapType),
+                mapType = i == 0 ? MapType.NORMAL : currentMapType,
                 atTime = (float)atI,
                 isJump = currentMapType == lastJumpMapType,
                 isSmall = smallRoad,
@@ -491,7 +491,7 @@ public class MidiToGame
         int removeCount = 0;
         for (int i = 0; i < 10; i++)
         {
-            if ((int)stepCode[i].mapType >= 2)
+            if (stepCode[i].mapType >= MapType.UP)
             {
                 break;
             }
@@ -607,10 +607,10 @@ public class MidiToGame
         {
             double nextStep = i + 1 < tempList.Count ? tempList[i + 1] : 10000f;
 
-            var lastJumpIndex = stepCode.LastOrDefault(c => (int)c.mapType >= 2);
-            MapType lastJumpMapType = lastJumpIndex != null ? lastJumpIndex.mapType : MapType.UP;
+            var lastTurn = stepCode.LastOrDefault(c => c.mapType >= MapType.UP);
+            MapType lastJumpMapType = lastTurn != null ? lastTurn.mapType : MapType.UP;
 
-            bool lastUnitIsJump = stepCode.Count == 0 ? false : (int)(Mathf.FloorToInt((float)stepCode[stepCode.Count - 1].mapType)) >= 2;
+            bool lastUnitIsJump = stepCode.Count == 0 ? false : stepCode[stepCode.Count - 1].mapType >= MapType.UP;
 
             double atI = tempList[i];
 
@@ -665,7 +665,7 @@ public class MidiToGame
 
             stepCode.Add(new PlayerState()
             {
-                mapType = (MapType)(i == 0 ? 1 : (int)currentMapType),
+                mapType = i == 0 ? MapType.NORMAL : currentMapType,
                 atTime = (float)atI,
                 isJump = currentMapType == lastJumpMapType,
                 isSmall = smallRoad,
@@ -676,7 +676,7 @@ public class MidiToGame
         int removeCount = 0;
         for (int i = 0; i < 10; i++)
         {
-            if ((int)stepCode[i].mapType >= 2)
+            if (stepCode[i].mapType >= MapType.UP)
             {
                 break;
             }
@@ -770,8 +770,8 @@ public class MidiToGame
 
         List<int> countPages = new List<int>();
         List<int> countValues = new List<int>();
-        List<int> countPages2 = new List<int>();
-        List<int> countValues2 = new List<int>();
+        List<int> jumpCountPages = new List<int>();
+        List<int> jumpCountValues = new List<int>();
 
         List<double> listCamera = GameLevelHelper.GetCameraValid(tempList, track.index);
 
@@ -779,11 +779,11 @@ public class MidiToGame
 
         List<double> smallList = GameLevelHelper.GetSmallValid(tempList, smallAtChainEnd, track.index, minTimeForSmallRoad, out countPages, out countValues);
 
-        List<double> lsJump = GameLevelHelper.GetJumpValid(tempList,smallAtChainEnd.Concat(smallList).ToList(), track.index, minTimeForJump, out countPages2, out countValues2);
+        List<double> lsJump = GameLevelHelper.GetJumpValid(tempList,smallAtChainEnd.Concat(smallList).ToList(), track.index, minTimeForJump, out jumpCountPages, out jumpCountValues);
 
         // These tally notes from each narrow-road list but are not included in the returned log.
-        int SmallAtChainEnd = 0;
-        int SmallList = 0;
+        int smallAtChainEndCount = 0;
+        int smallListCount = 0;
 
         #endregion
 
@@ -793,10 +793,10 @@ public class MidiToGame
         {
             double nextStep = i + 1 < tempList.Count ? tempList[i + 1] : 10000f;
 
-            var lastJumpIndex = stepCode.LastOrDefault(c => (int)c.mapType >= 2);
-            MapType lastJumpMapType = lastJumpIndex != null ? lastJumpIndex.mapType : MapType.UP;
+            var lastTurn = stepCode.LastOrDefault(c => c.mapType >= MapType.UP);
+            MapType lastJumpMapType = lastTurn != null ? lastTurn.mapType : MapType.UP;
 
-            bool lastUnitIsJump = stepCode.Count == 0 ? false : (int)(Mathf.FloorToInt((float)stepCode[stepCode.Count - 1].mapType)) >= 2;
+            bool lastUnitIsJump = stepCode.Count == 0 ? false : stepCode[stepCode.Count - 1].mapType >= MapType.UP;
 
             double atI = tempList[i];
 
@@ -806,12 +806,12 @@ public class MidiToGame
 
             if (smallList.Contains(atI))
             {
-                SmallList++;
+                smallListCount++;
             }
 
             if (smallAtChainEnd.Contains(atI))
             {
-                SmallAtChainEnd++;
+                smallAtChainEndCount++;
             }
             #endregion
 
@@ -861,7 +861,7 @@ public class MidiToGame
 
             stepCode.Add(new PlayerState()
             {
-                mapType = (MapType)(i == 0 ? 1 : (int)currentMapType),
+                mapType = i == 0 ? MapType.NORMAL : currentMapType,
                 atTime = (float)atI,
                 isJump = currentMapType == lastJumpMapType,
                 isSmall = smallRoad,
@@ -872,7 +872,7 @@ public class MidiToGame
         int removeCount = 0;
         for (int i = 0; i < 10; i++)
         {
-            if ((int)stepCode[i].mapType >= 2)
+            if (stepCode[i].mapType >= MapType.UP)
             {
                 break;
             }
@@ -902,9 +902,7 @@ public class MidiToGame
             }
         }
 
-        string log = string.Empty;
-
-        return log;
+        return string.Empty;
     }
 
     /// <summary>
@@ -945,20 +943,19 @@ public class MidiToGame
         }
 
         var tempList = lsTemp;
-        // totalNotes is the time of the last kept note, not a count. It is 0 when nothing was
-        // kept.
-        float totalNotes = (float)tempList.LastOrDefault();
+        // lastNoteTime is 0 when nothing was kept.
+        float lastNoteTime = (float)tempList.LastOrDefault();
 
         int countNote = tempList.Count;
 
         //Note Split
-        List<List<double>> note3Split = new List<List<double>>();
+        List<List<double>> noteSlices = new List<List<double>>();
         for (int i = 0; i < 20; i++)
         {
             // This splits the song into 20 time slices of 5% each. A note exactly on a boundary,
             // the last note included, is counted in the slice that ends there.
-            List<double> noteSplit = tempList.Where(x => x > (i * 0.05f * totalNotes) && x <= ((i + 1) * 0.05f * totalNotes)).ToList();
-            note3Split.Add(noteSplit);
+            List<double> slice = tempList.Where(x => x > (i * 0.05f * lastNoteTime) && x <= ((i + 1) * 0.05f * lastNoteTime)).ToList();
+            noteSlices.Add(slice);
         }
 
         //Chain
@@ -1015,7 +1012,7 @@ public class MidiToGame
         // Column order: index, id, last note time, smallest step, tight steps, then 20 slice
         // counts. After those come inner chain notes, chains of length at least 5, 9 and 15, and
         // finally plain and chain-end narrow-road counts.
-        debug += track.index + "\t" + track.id + "\t" + totalNotes + "\t" + min + "\t" + lessNote + "\t" + string.Join("\t", note3Split.Select(x=> (x.Count).ToString() + string.Empty).ToArray()) 
+        debug += track.index + "\t" + track.id + "\t" + lastNoteTime + "\t" + min + "\t" + lessNote + "\t" + string.Join("\t", noteSlices.Select(x=> x.Count.ToString()).ToArray()) 
             + "\t" + countNoteSmallChain + "\t" + chainList.Count(x=>x.Count >= 5) + "\t" + chainList.Count(x => x.Count >= 9) + "\t" 
             + chainList.Count(x => x.Count >= 15) + "\t" + smallNoteList.Count + "\t" + smallAtChainEnd.Count;
 
