@@ -31,14 +31,14 @@ public class LatencyHelper : MonoBehaviour
 
         // For example, -0.2 starts the game now and the music about 0.2 s later. 0.15 starts the
         // music and waits on its playback time before starting the game.
-        float timePerFrame = latencySlider.value;
+        float latency = latencySlider.value;
 
-        if (timePerFrame < 0)
+        if (latency < 0)
         {
             isStart = true;
             StartGame();
 
-            while (elapsedTime + timePerFrame < 0)
+            while (elapsedTime + latency < 0)
             {
                 yield return null;
             }
@@ -50,7 +50,7 @@ public class LatencyHelper : MonoBehaviour
         {
             musicAudioSource.pitch = 1;
             musicAudioSource.Play();
-            while (musicAudioSource.time < timePerFrame)
+            while (musicAudioSource.time < latency)
             {
                 // If the music stops before that point, the game is never started.
                 if (!musicAudioSource.isPlaying)

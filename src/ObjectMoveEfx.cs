@@ -67,10 +67,10 @@ public class ObjectMoveEfx : MonoBehaviour
                 t += Time.deltaTime;
                 fraction = t / animClip.length;
 
-                // Despite the name, this is a quadratic Bezier whose control point is from + dir,
+                // The control point of the quadratic Bezier is from + dir,
                 // so dir bends the path sideways; with dir zero the path is a straight line from
                 // start to end.
-                transform.localPosition = CalculateCubicBezierPoint(fraction, from, from + dir, to);
+                transform.localPosition = CalculateQuadraticBezierPoint(fraction, from, from + dir, to);
                 transform.SetRotation2D(Mathf.Lerp(0, rotate, fraction));
                 trail.startWidth = 0.25f * transform.GetScaleX();
             }
@@ -111,7 +111,7 @@ public class ObjectMoveEfx : MonoBehaviour
         gameObject.Recycle();
     }
 
-    Vector3 CalculateCubicBezierPoint(float t, Vector3 p0, Vector3 p1, Vector3 p2)
+    Vector3 CalculateQuadraticBezierPoint(float t, Vector3 p0, Vector3 p1, Vector3 p2)
     {
         float u = 1 - t;
         float tt = t * t;
