@@ -99,7 +99,7 @@ public class MidiToGame
         {
             double nextStep = i + 1 < tempList.Count ? tempList[i + 1] : 10000f;
 
-            // mapType values of UP and above count as turn or jump pieces, and values below 2 do
+            // UP and the map types after it count as turn or jump pieces, and those before it do
             // not. When there is no earlier piece, UP is the starting direction.
             var lastTurn = stepCode.LastOrDefault(c => c.mapType >= MapType.UP);
             MapType lastJumpMapType = lastTurn != null ? lastTurn.mapType : MapType.UP;
